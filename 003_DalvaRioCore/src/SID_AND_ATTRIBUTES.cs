@@ -1,0 +1,12 @@
+namespace DalvaRio.Core {
+    using System.Runtime.InteropServices;
+
+    [StructLayout(LayoutKind.Sequential)]
+    public struct SID_AND_ATTRIBUTES {
+        /// <summary>
+        /// Pointer-sized, so the struct is 8 bytes in 32-bit processes and 16 in 64-bit ones.
+        /// </summary>
+        public nint Sid;
+        public int Attributes;
+    }
+}
