@@ -1,0 +1,233 @@
+// Stand-in for the Windows service control manager (System.ServiceProcess.ServiceController).
+// As on Windows, a service is the registry key HKLM\SYSTEM\CurrentControlSet\Services\<name>
+// (Type, Start, ImagePath, DisplayName, Description). Start runs ImagePath as a real process in
+// its own session and writes its process id to <temp>/dalvario-services/<name>.pid, where later
+// runs and the advapi32 stand-in (QueryServiceStatusEx) find it; the state comes from /proc.
+using System;
+using System.Collections;
+using System.Diagnostics;
+using System.IO;
+using System.Runtime.InteropServices;
+using System.Text;
+using System.Threading;
+using Microsoft.Win32;
+
+namespace System.ServiceProcess
+{
+    public class ServiceController
+    {
+        private const string ServicesKey = "SYSTEM\\CurrentControlSet\\Services";
+
+        private string name;
+        private ServiceControllerStatus status;
+        /// <summary>
+        /// As on Windows, Status is read once and kept until Refresh.
+        /// </summary>
+        private bool statusGenerated;
+        private SafeHandle serviceHandle;
+
+        [DllImport("libc")]
+        private static extern int kill(int pid, int sig);
+
+        public ServiceController(string name)
+        {
+            this.name = name;
+        }
+
+        /// <summary>
+        /// One controller for each registered service of a Win32 type (own or shared process).
+        /// </summary>
+        public static ServiceController[] GetServices()
+        {
+            ArrayList list = new ArrayList();
+            RegistryKey k = Registry.LocalMachine.OpenSubKey(ServicesKey);
+            if (k != null)
+            {
+                foreach (string n in k.GetSubKeyNames())
+                {
+                    ServiceController sc = new ServiceController(n);
+                    if ((sc.ServiceType & (ServiceType.Win32OwnProcess | ServiceType.Win32ShareProcess)) != 0)
+                        list.Add(sc);
+                }
+                k.Close();
+            }
+            return (ServiceController[])list.ToArray(typeof(ServiceController));
+        }
+
+        public string ServiceName
+        {
+            get { return name; }
+        }
+
+        public string DisplayName
+        {
+            get
+            {
+                string s = GetValue("DisplayName", "").ToString();
+                return s == "" ? name : s;
+            }
+        }
+
+        public ServiceType ServiceType
+        {
+            get { return (ServiceType)(int)GetValue("Type", 0); }
+        }
+
+        public ServiceControllerStatus Status
+        {
+            get
+            {
+                if (!statusGenerated)
+                {
+                    bool paused;
+                    status = GetProcessId(out paused) == 0 ? ServiceControllerStatus.Stopped :
+                        paused ? ServiceControllerStatus.Paused : ServiceControllerStatus.Running;
+                    statusGenerated = true;
+                }
+                return status;
+            }
+        }
+
+        /// <summary>
+        /// Pointer to the NUL-terminated UTF-8 path of the pid file, which the advapi32 stand-in
+        /// reads. Kept for the controller's lifetime.
+        /// </summary>
+        public SafeHandle ServiceHandle
+        {
+            get
+            {
+                if (serviceHandle == null)
+                    serviceHandle = new PidFileHandle(PidFile);
+                return serviceHandle;
+            }
+        }
+
+        public void Refresh()
+        {
+            statusGenerated = false;
+        }
+
+        /// <summary>
+        /// Runs ImagePath (program, quoted when it holds spaces, then its arguments) through sh,
+        /// which execs setsid, which execs the program, so the recorded id stays the program's and
+        /// it outlives this process (Mono reaps it if it ends first). Like a Windows service it has
+        /// no console: its standard streams go to /dev/null, so it holds no pipe of the caller's.
+        /// Disabled (Start 4) and running services cannot start.
+        /// </summary>
+        public void Start()
+        {
+            bool paused;
+            if ((int)GetValue("Start", 3) == 4 || GetProcessId(out paused) != 0)
+                throw new InvalidOperationException("Cannot start service " + name + " on computer '.'.");
+            ProcessStartInfo psi = new ProcessStartInfo("/bin/sh",
+                "-c \"exec setsid \\\"$0\\\" \\\"$@\\\" </dev/null >/dev/null 2>&1\" " + GetValue("ImagePath", ""));
+            psi.UseShellExecute = false;
+            Process p = Process.Start(psi);
+            Directory.CreateDirectory(Path.GetDirectoryName(PidFile));
+            File.WriteAllText(PidFile, p.Id.ToString());
+        }
+
+        /// <summary>
+        /// SIGTERM, followed by SIGCONT so that a paused process gets it too.
+        /// </summary>
+        public void Stop()
+        {
+            kill(Signal(15, "stop"), 18);
+        }
+
+        public void Pause()
+        {
+            Signal(19, "pause");
+        }
+
+        public void Continue()
+        {
+            Signal(18, "resume");
+        }
+
+        /// <summary>
+        /// Reads the status again every 250 ms until it is the wanted one.
+        /// </summary>
+        public void WaitForStatus(ServiceControllerStatus desiredStatus, TimeSpan timeout)
+        {
+            DateTime end = DateTime.Now + timeout;
+            Refresh();
+            while (Status != desiredStatus)
+            {
+                if (DateTime.Now >= end)
+                    throw new TimeoutException("Time out has expired and the operation has not been completed.");
+                Thread.Sleep(250);
+                Refresh();
+            }
+        }
+
+        private string PidFile
+        {
+            get { return Path.Combine(Path.GetTempPath(), "dalvario-services", name + ".pid"); }
+        }
+
+        private object GetValue(string value, object defaultValue)
+        {
+            RegistryKey k = Registry.LocalMachine.OpenSubKey(ServicesKey + "\\" + name);
+            if (k == null)
+                throw new InvalidOperationException("Service " + name + " was not found on computer '.'.");
+            object o = k.GetValue(value, defaultValue);
+            k.Close();
+            return o;
+        }
+
+        /// <summary>
+        /// The recorded process id, or 0 when none was recorded or the process has ended
+        /// (zombies included); paused tells whether it is stopped (state T).
+        /// </summary>
+        private int GetProcessId(out bool paused)
+        {
+            paused = false;
+            string stat;
+            int pid;
+            try
+            {
+                pid = int.Parse(File.ReadAllText(PidFile).Trim());
+                stat = File.ReadAllText("/proc/" + pid + "/stat");
+            }
+            catch (IOException)
+            {
+                return 0;
+            }
+            char state = stat[stat.LastIndexOf(')') + 2];
+            paused = state == 'T';
+            return state == 'Z' ? 0 : pid;
+        }
+
+        private int Signal(int signal, string verb)
+        {
+            bool paused;
+            int pid = GetProcessId(out paused);
+            if (pid == 0)
+                throw new InvalidOperationException("Cannot " + verb + " " + name + " service on computer '.'.");
+            kill(pid, signal);
+            return pid;
+        }
+
+        private class PidFileHandle : SafeHandle
+        {
+            public PidFileHandle(string path) : base(IntPtr.Zero, true)
+            {
+                byte[] b = Encoding.UTF8.GetBytes(path + "\0");
+                SetHandle(Marshal.AllocHGlobal(b.Length));
+                Marshal.Copy(b, 0, handle, b.Length);
+            }
+
+            public override bool IsInvalid
+            {
+                get { return handle == IntPtr.Zero; }
+            }
+
+            protected override bool ReleaseHandle()
+            {
+                Marshal.FreeHGlobal(handle);
+                return true;
+            }
+        }
+    }
+}
