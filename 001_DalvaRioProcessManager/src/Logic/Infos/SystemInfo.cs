@@ -43,11 +43,11 @@ namespace DalvaRio.ProcessManager.Logic.Infos
 				return (int)this.pcmem.NextValue();
 			}
 		}
-		public int MemoryTotal
+		public long MemoryTotal
 		{
 			get
 			{
-				return System.Convert.ToInt32(this.mbocomputer.Properties ["TotalPhysicalMemory"].Value.ToString());
+				return System.Convert.ToInt64(this.mbocomputer.Properties ["TotalPhysicalMemory"].Value.ToString());
 			}
 		}
 
