@@ -6,6 +6,7 @@ using System.Drawing.Imaging;
 using System.Threading;
 
 using DalvaRio.Utils;
+using DalvaRio.Core.Security;
 
 namespace DalvaRio.Core
 {

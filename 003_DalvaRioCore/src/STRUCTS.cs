@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using System.ComponentModel;
 using System.Diagnostics;
+using DalvaRio.Core.Security;
 
 
 namespace DalvaRio.Core
@@ -92,9 +93,9 @@ namespace DalvaRio.Core
                     for (int i = 0; i < entriesRead; i++)
                     {
                         infos[i] = (USER_INFO_2)Marshal.PtrToStructure(iter, typeof(USER_INFO_2));
-                        // Steps through the returned array one USER_INFO_2 at a time; the int cast
-                        // keeps only 32 bits of the address.
-                        iter = (IntPtr)((int)iter + Marshal.SizeOf(typeof(USER_INFO_2)));
+                        // Steps through the returned array one USER_INFO_2 at a time; the long cast
+                        // keeps the whole 64-bit address.
+                        iter = (IntPtr)((long)iter + Marshal.SizeOf(typeof(USER_INFO_2)));
                         WindowsUser user = new WindowsUser();
                         user.Login = infos[i].Username;
                         user.Name = infos[i].FullName;

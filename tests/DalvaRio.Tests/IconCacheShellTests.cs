@@ -1,0 +1,69 @@
+using System.Drawing;
+using System.Resources;
+using DalvaRio.Core;
+using DalvaRio.Utils;
+using Microsoft.Win32;
+using Xunit;
+
+namespace DalvaRio.Tests
+{
+    /// <summary>
+    /// Icon and shell jobs of 003 and 004 through the shell32 and user32 stand-ins and the
+    /// explorer.exe stand-in (stubs/commands on PATH).
+    /// </summary>
+    public class IconCacheShellTests
+    {
+        private static string Default(string name)
+        {
+            ResourceManager resources = new ResourceManager("DalvaRio.Core.Resources", typeof(IconCache).Assembly);
+            return IconCache.SerializeIcon((Icon)resources.GetObject(name));
+        }
+
+        [Fact]
+        public void GetIcon_OtherFiles_DefaultIconCachedPerExtension()
+        {
+            IconCache cache = new IconCache();
+            Icon icon = cache.GetIcon("/etc/host.conf");
+
+            Assert.Equal(Default("defaultIcon"), IconCache.SerializeIcon(icon));
+            Assert.Same(icon, cache.GetIcon("/tmp/other.CONF"));
+            Assert.NotSame(icon, cache.GetIcon("/etc/hostname"));
+        }
+
+        [Fact]
+        public void GetIcon_MissingExe_DefaultExeIconCachedPerPath()
+        {
+            IconCache cache = new IconCache();
+            Icon icon = cache.GetIcon("/nonexistent/tool.exe");
+
+            Assert.Equal(Default("defaultExeIcon"), IconCache.SerializeIcon(icon));
+            Assert.Same(icon, cache.GetIcon("/nonexistent/tool.exe"));
+            Assert.NotSame(icon, cache.GetIcon("/nonexistent/other.exe"));
+        }
+
+        [Fact]
+        public void CleanShellIconCache_LeavesShellIconSizeAsItWas()
+        {
+            RegistryKey key = Registry.CurrentUser.CreateSubKey("Control Panel\\Desktop\\WindowMetrics");
+            object before = key.GetValue("Shell Icon Size");
+            key.SetValue("Shell Icon Size", "48");
+            try
+            {
+                IconCache.CleanShellIconCache(100);
+                Assert.Equal("48", key.GetValue("Shell Icon Size"));
+            }
+            finally
+            {
+                if (before == null) key.DeleteValue("Shell Icon Size", false);
+                else key.SetValue("Shell Icon Size", before);
+            }
+        }
+
+        [Fact]
+        public void ShellUtil_ShowFileInShellStartsExplorer_RefreshSystemTrayReturns()
+        {
+            ShellUtil.ShowFileInShell("/etc/host.conf");
+            ShellUtil.RefreshSystemTray();
+        }
+    }
+}
