@@ -118,6 +118,13 @@ namespace DalvaRio.Tests
             ser.Controller.WaitForStatus(ServiceControllerStatus.Running, TimeSpan.FromSeconds(5));
             Assert.Equal("Running", ser.GetStatusString());
             Assert.Contains(State(Pid("dalvariotestctl")), "RS");
+
+            // From Running, Restart stops the process and starts a new one.
+            int first = Pid("dalvariotestctl");
+            ser.Restart(false);
+            ser.Controller.WaitForStatus(ServiceControllerStatus.Running, TimeSpan.FromSeconds(5));
+            Assert.NotEqual(first, Pid("dalvariotestctl"));
+            Assert.Contains(State(Pid("dalvariotestctl")), "RS");
         }
 
         [Fact]

@@ -238,8 +238,8 @@ namespace DalvaRio.ProcessManager.Logic.Services
 
         /// <summary>
         /// Stops the service and waits up to TimeOut (10 s). If it still has not stopped, the
-        /// hosting process is killed and the status is read again after 100 ms. Start is then
-        /// called only when restart is true and that kill has left the service Stopped.
+        /// hosting process is killed and the status is read again after 100 ms. With restart, Start
+        /// is then called when the service stopped by itself or that kill has left it Stopped.
         /// </summary>
         void WaitForStopped(bool restart)
         {
@@ -259,6 +259,10 @@ namespace DalvaRio.ProcessManager.Logic.Services
                     }
                 }
 
+            }
+            else if (restart)
+            {
+                Controller.Start();
             }
         }
 
