@@ -146,7 +146,7 @@ namespace DalvaRio.ProcessManager.Presentation.Forms
             pbCPU.Value = 0;
             // The bar works in MB. For example, a MemoryTotal of 8,589,934,592 gives a Maximum of
             // 8192.
-            pbMem.Maximum = SystemInfo.MemoryTotal / (1024 * 1024);
+            pbMem.Maximum = (int)(SystemInfo.MemoryTotal / (1024 * 1024));
             pbMem.Value = pbMem.Maximum - SystemInfo.MemoryUsed;
 
             // Init Settings
@@ -183,6 +183,8 @@ namespace DalvaRio.ProcessManager.Presentation.Forms
                     ProcessInfo.ProcessRefreshRate = 2f;
                     break;
             }
+            // Setting the rate leaves the watcher stopped.
+            ProcessInfo.Start();
         }
 
         #endregion
@@ -437,8 +439,8 @@ namespace DalvaRio.ProcessManager.Presentation.Forms
         /// <param name="e"></param>
         private void ProcessList_ProcessStarted(object sender, ProcessEventArgs e)
         {
-            // A profile is applied only when one is selected and the profile state is Normal.
-            if (ProfilManager.SelectedProfil != null && ProfilManager.SelectedProfilState == AllProfilsState.Normal)
+            // A profile is applied only when one is selected and it is active.
+            if (ProfilManager.SelectedProfil != null && ProfilManager.SelectedProfilState == ProfilState.Active)
             {
                 if (e.Process.ServiceProcess)
                 {
@@ -486,7 +488,7 @@ namespace DalvaRio.ProcessManager.Presentation.Forms
             {
                 frmNotify = (ProcessNotificationForm)NotifyForms[NotifyForms.IndexOf(e.PID)];
                 frmNotify.Killed = true;
-                if (ProfilManager.SelectedProfilState == AllProfilsState.Normal && ProfilManager.SelectedProfil != null)
+                if (ProfilManager.SelectedProfilState == ProfilState.Active && ProfilManager.SelectedProfil != null)
                 {
                     // if the process is a excluded process of the current executed Profil --> the notification is a Profil notification
                     if (ProfilManager.SelectedProfil.ExcludedProcesses.Contains(e.Process.CompleteProcessPath))

@@ -1,0 +1,387 @@
+using System;
+using System.Collections;
+using System.Diagnostics;
+using System.Drawing;
+using System.IO;
+using System.Runtime.InteropServices;
+using System.ServiceProcess;
+using System.Text;
+
+namespace DalvaRio.ProcessManager.Logic.Processes
+{
+	/// <summary>
+	/// Wraps a System.Diagnostics.Process. Its name and executable path are read when the wrapper
+	/// is built, so they stay readable after the process has ended.
+	/// </summary>
+	public class DALDADEXProcess
+	{
+		/// <summary>
+		/// Raised by RefreshProcesses for each process of the former snapshot that has ended, on
+		/// the thread that refreshes.
+		/// </summary>
+		public static event ProcessEventHandler ProcessTerminated;
+
+		private static object sync = new object();
+		private static ArrayList processes = new ArrayList();
+		private static Hashtable processesByID = new Hashtable();
+		/// <summary>
+		/// The "handle": process id to parent process id, as /proc showed them at the last
+		/// RecreateHandle or RefreshProcesses. Null until one of them has run.
+		/// </summary>
+		private static Hashtable parentIDs = null;
+		private static long lastCpuTotal = 0;
+		private static long lastCpuIdle = 0;
+
+		[DllImport("libc", EntryPoint = "readlink")]
+		static extern IntPtr readlink(string path, byte[] buf, IntPtr bufsiz);
+
+		/// <summary>
+		/// The buffer receives SERVICE_STATUS_PROCESS: nine ints, dwProcessId being the eighth.
+		/// </summary>
+		[DllImport("advapi32.dll", EntryPoint = "QueryServiceStatusEx")]
+		static extern bool QueryServiceStatusEx(IntPtr hService, int InfoLevel,
+			[In, Out] int[] buffer, int cbBufSize, out int pcbBytesNeeded);
+
+		private Process process;
+		private int id;
+		private string processName;
+		private string completeProcessPath;
+
+		/// <summary>
+		/// True when a service of the service control manager runs in this process.
+		/// </summary>
+		public bool ServiceProcess;
+		public bool KnownProcess;
+		public int ParentProcessID;
+
+		/// <summary>
+		/// Throws InvalidOperationException when the process has already ended.
+		/// </summary>
+		public DALDADEXProcess(Process pro)
+		{
+			this.process = pro;
+			this.id = pro.Id;
+			this.processName = pro.ProcessName;
+			this.completeProcessPath = ReadCompleteProcessPath();
+		}
+
+		public int ID
+		{
+			get { return this.id; }
+		}
+
+		public string ProcessName
+		{
+			get { return this.processName; }
+		}
+
+		/// <summary>
+		/// The full path of the executable, or the process name when it cannot be read (kernel
+		/// threads, ended or foreign processes).
+		/// </summary>
+		public string CompleteProcessPath
+		{
+			get { return this.completeProcessPath; }
+		}
+
+		/// <summary>
+		/// The folder of the executable; empty when CompleteProcessPath holds only the name.
+		/// </summary>
+		public string ProcessPath
+		{
+			get { return Path.GetDirectoryName(this.completeProcessPath); }
+		}
+
+		public Icon ProcessIcon
+		{
+			get { return Program.IconCache.GetIcon(this.completeProcessPath); }
+		}
+
+		public Process Process
+		{
+			get { return this.process; }
+		}
+
+		/// <summary>
+		/// A process that has already ended is left as it is.
+		/// </summary>
+		public void Kill()
+		{
+			try
+			{
+				this.process.Kill();
+			}
+			catch (InvalidOperationException)
+			{
+			}
+		}
+
+		private string ReadCompleteProcessPath()
+		{
+			// /proc/<pid>/exe links to the executable; where there is no /proc, MainModule gives it.
+			try
+			{
+				byte[] buf = new byte[4096];
+				int len = (int)readlink("/proc/" + this.id + "/exe", buf, (IntPtr)buf.Length);
+				if (len > 0)
+				{
+					return Encoding.UTF8.GetString(buf, 0, len);
+				}
+			}
+			catch (Exception)
+			{
+			}
+			try
+			{
+				return this.process.MainModule.FileName;
+			}
+			catch (Exception)
+			{
+			}
+			return this.processName;
+		}
+
+		#region Static Members
+
+		/// <summary>
+		/// Takes a new snapshot of the running processes. Wrappers of processes still running are
+		/// kept, and ProcessTerminated is raised for those that have ended.
+		/// </summary>
+		public static void RefreshProcesses()
+		{
+			Hashtable parents = ReadParentIDs();
+			Hashtable services = GetServicePIDs();
+			ArrayList list = new ArrayList();
+			Hashtable table = new Hashtable();
+			foreach (Process p in Process.GetProcesses())
+			{
+				DALDADEXProcess pro = (DALDADEXProcess)processesByID[p.Id];
+				if (pro == null)
+				{
+					try
+					{
+						pro = new DALDADEXProcess(p);
+					}
+					catch (InvalidOperationException)
+					{
+						// Ended since GetProcesses.
+						continue;
+					}
+				}
+				pro.ParentProcessID = parents.Contains(pro.ID) ? (int)parents[pro.ID] : 0;
+				pro.ServiceProcess = services.Contains(pro.ID);
+				list.Add(pro);
+				table[pro.ID] = pro;
+			}
+
+			ArrayList ended = new ArrayList();
+			lock (sync)
+			{
+				foreach (DALDADEXProcess pro in processes)
+				{
+					if (!table.Contains(pro.ID))
+					{
+						ended.Add(pro);
+					}
+				}
+				processes = list;
+				processesByID = table;
+				parentIDs = parents;
+			}
+			foreach (DALDADEXProcess pro in ended)
+			{
+				if (ProcessTerminated != null)
+				{
+					ProcessTerminated(null, new ProcessEventArgs(false, pro));
+				}
+			}
+		}
+
+		/// <summary>
+		/// Returns a copy of the snapshot, so it can be enumerated while another thread refreshes.
+		/// </summary>
+		public static ArrayList GetProcesses()
+		{
+			lock (sync)
+			{
+				return (ArrayList)processes.Clone();
+			}
+		}
+
+		/// <summary>
+		/// Looks in the snapshot first, where an ended process stays until the next
+		/// RefreshProcesses. A running process newer than the snapshot gets a new wrapper, which
+		/// joins the snapshot. Null when no such process exists.
+		/// </summary>
+		public static DALDADEXProcess GetProcessByID(int id)
+		{
+			DALDADEXProcess pro = (DALDADEXProcess)processesByID[id];
+			if (pro != null)
+			{
+				return pro;
+			}
+			try
+			{
+				pro = new DALDADEXProcess(Process.GetProcessById(id));
+			}
+			catch (ArgumentException)
+			{
+				// No process has that id.
+				return null;
+			}
+			catch (InvalidOperationException)
+			{
+				// Ended while being read.
+				return null;
+			}
+			pro.ParentProcessID = GetParentProcessID(id);
+			return AddToSnapshot(pro);
+		}
+
+		/// <summary>
+		/// Reads the parent ids again and adds the processes started since the snapshot to it, so
+		/// that they are still found by GetProcessByID once they have ended.
+		/// </summary>
+		public static void RecreateHandle()
+		{
+			Hashtable parents = ReadParentIDs();
+			lock (sync)
+			{
+				parentIDs = parents;
+			}
+			foreach (int pid in parents.Keys)
+			{
+				if (!processesByID.Contains(pid))
+				{
+					try
+					{
+						DALDADEXProcess pro = new DALDADEXProcess(Process.GetProcessById(pid));
+						pro.ParentProcessID = (int)parents[pid];
+						AddToSnapshot(pro);
+					}
+					catch (Exception)
+					{
+						// Ended since /proc was read.
+					}
+				}
+			}
+		}
+
+		/// <summary>
+		/// 0 when the process was not running at the last RecreateHandle or RefreshProcesses.
+		/// </summary>
+		public static int GetParentProcessID(int id)
+		{
+			if (parentIDs == null)
+			{
+				RecreateHandle();
+			}
+			object ppid = parentIDs[id];
+			return (ppid == null) ? 0 : (int)ppid;
+		}
+
+		/// <summary>
+		/// True when a service of the service control manager runs in this process, linked by the
+		/// process id QueryServiceStatusEx gives, as ServiceInfo links them.
+		/// </summary>
+		public static bool IsServiceProcess(DALDADEXProcess pro)
+		{
+			return GetServicePIDs().Contains(pro.ID);
+		}
+
+		/// <summary>
+		/// The machine's total processor use in percent since the previous call (since start-up
+		/// for the first).
+		/// </summary>
+		public static int CpuUsage
+		{
+			get
+			{
+				// First line of /proc/stat: "cpu user nice system idle iowait irq softirq steal
+				// guest guest_nice" in clock ticks; guest time is already counted in user and nice.
+				string line;
+				using (StreamReader sr = new StreamReader("/proc/stat"))
+				{
+					line = sr.ReadLine();
+				}
+				string[] f = line.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+				long total = 0;
+				for (int i = 1; i <= 8 && i < f.Length; i++)
+				{
+					total += Convert.ToInt64(f[i]);
+				}
+				long idle = Convert.ToInt64(f[4]) + Convert.ToInt64(f[5]);
+				long dtotal = total - lastCpuTotal;
+				long didle = idle - lastCpuIdle;
+				lastCpuTotal = total;
+				lastCpuIdle = idle;
+				return (dtotal > 0) ? (int)(100 * (dtotal - didle) / dtotal) : 0;
+			}
+		}
+
+		private static DALDADEXProcess AddToSnapshot(DALDADEXProcess pro)
+		{
+			lock (sync)
+			{
+				// Another thread may have added the same process meanwhile.
+				if (processesByID.Contains(pro.ID))
+				{
+					return (DALDADEXProcess)processesByID[pro.ID];
+				}
+				processes.Add(pro);
+				processesByID[pro.ID] = pro;
+				return pro;
+			}
+		}
+
+		/// <summary>
+		/// Process id to parent process id for every process in /proc.
+		/// </summary>
+		private static Hashtable ReadParentIDs()
+		{
+			Hashtable parents = new Hashtable();
+			foreach (string dir in Directory.GetDirectories("/proc"))
+			{
+				int pid;
+				if (!int.TryParse(Path.GetFileName(dir), out pid))
+				{
+					continue;
+				}
+				try
+				{
+					// "pid (name) state ppid ...": the name may hold spaces and parentheses, so the
+					// fields are counted from the last ')'.
+					string stat = File.ReadAllText(dir + "/stat");
+					string[] fields = stat.Substring(stat.LastIndexOf(')') + 2).Split(' ');
+					parents[pid] = Convert.ToInt32(fields[1]);
+				}
+				catch (IOException)
+				{
+					// Ended since the folder was listed.
+				}
+			}
+			return parents;
+		}
+
+		/// <summary>
+		/// The ids of the processes that host a service, as keys.
+		/// </summary>
+		private static Hashtable GetServicePIDs()
+		{
+			Hashtable pids = new Hashtable();
+			foreach (ServiceController service in ServiceController.GetServices())
+			{
+				int[] ssp = new int[9];
+				int t;
+				// InfoLevel 0 asks for SERVICE_STATUS_PROCESS; a stopped service gives pid 0.
+				if (QueryServiceStatusEx(service.ServiceHandle.DangerousGetHandle(), 0, ssp, ssp.Length * 4, out t) && ssp[7] > 0)
+				{
+					pids[ssp[7]] = true;
+				}
+			}
+			return pids;
+		}
+
+		#endregion
+	}
+}
