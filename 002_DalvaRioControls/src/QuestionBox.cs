@@ -1,11 +1,8 @@
 namespace DalvaRio.Controls {
     /// <summary>
-    /// Static helpers for questions; the program sets the shared title at start.
+    /// Holds the shared title of questions, which the program sets at start.
     /// </summary>
     public class QuestionBox {
-        /// <summary>
-        /// This is a shared static title, read at each call of the overloads that take no title.
-        /// </summary>
         public static string DefaultTitle = "Question";
     }
 }

@@ -83,6 +83,7 @@ namespace DalvaRio.Tests
             DALDADEXDebugger.CloseLogFile();
 
             string text = File.ReadAllText(path);
+            File.Delete(path);
             Assert.EndsWith("-------------------------------------\nhello log\r\n", text);
         }
     }

@@ -14,9 +14,12 @@ namespace DalvaRio.Tests.ProcessManager
 {
     public class MainFormTests
     {
+        static string oldConfigHome;
+
         /// <summary>Shows a MainForm whose default config folder lies in a new temporary folder.</summary>
         internal static MainForm Open(out string configHome)
         {
+            oldConfigHome = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
             configHome = Path.Combine(Path.GetTempPath(), "dalvario-main-" + Guid.NewGuid());
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", configHome);
             MainForm form = new MainForm();
@@ -24,6 +27,13 @@ namespace DalvaRio.Tests.ProcessManager
             form.Show();
             Application.DoEvents();
             return form;
+        }
+
+        /// <summary>Closes the form (which saves its config) and gives back the config folder setting.</summary>
+        internal static void Close(MainForm form)
+        {
+            form.Close();
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", oldConfigHome);
         }
 
         internal static T Get<T>(object o, string field)
@@ -60,18 +70,24 @@ namespace DalvaRio.Tests.ProcessManager
             }
             finally
             {
-                form.Close();
+                Close(form);
             }
 
-            ServiceInfo si = new ServiceInfo();
-            Config back = new Config(si, new ProfilManager(si));
-            ConfigIO io = new ConfigIO();
-            io.Init(file, back);
-            io.Load();
-            Assert.Equal(9, back.IntervalProcess);
-            Assert.NotNull(back.GetGridColumnOrder("Processes"));
-            Assert.NotNull(back.GetGridColumnOrder("Services"));
-            Directory.Delete(home, true);
+            try
+            {
+                ServiceInfo si = new ServiceInfo();
+                Config back = new Config(si, new ProfilManager(si));
+                ConfigIO io = new ConfigIO();
+                io.Init(file, back);
+                io.Load();
+                Assert.Equal(9, back.IntervalProcess);
+                Assert.NotNull(back.GetGridColumnOrder("Processes"));
+                Assert.NotNull(back.GetGridColumnOrder("Services"));
+            }
+            finally
+            {
+                Directory.Delete(home, true);
+            }
         }
     }
 }

@@ -58,10 +58,10 @@ namespace DalvaRio.Tests.ProcessManager
             }
             finally
             {
-                form.Close();
-                System.IO.Directory.Delete(home, true);
                 foreach (Process p in new Process[] { first, known, unknown })
                     if (p != null && !p.HasExited) p.Kill();
+                MainFormTests.Close(form);
+                System.IO.Directory.Delete(home, true);
             }
         }
     }

@@ -30,9 +30,11 @@ namespace DalvaRio.Tests.ProcessManager
                 Settings settings = MainFormTests.Get<Settings>(form, "Settings");
                 cfg.IntervalRate = 0;
                 cfg.SilentStart = true;
+                cfg.NotificationShowTime = 7;
                 MainFormTests.Click(form, "bSettings");
                 ComboBox rate = MainFormTests.Get<ComboBox>(settings, "cbIntervalRate");
                 Assert.Equal(0, rate.SelectedIndex);
+                Assert.Equal(7, MainFormTests.Get<NumericUpDown>(settings, "numShowTime").Value);
 
                 bool applied = false;
                 settings.ConfigApplied += delegate { applied = true; };
@@ -40,10 +42,12 @@ namespace DalvaRio.Tests.ProcessManager
                 CheckBox startWithWindows = MainFormTests.Get<CheckBox>(settings, "chkStartWithWindows");
                 CheckBox replaceTaskMgr = MainFormTests.Get<CheckBox>(settings, "chkReplaceTaskMgr");
                 rate.SelectedIndex = 2;
+                MainFormTests.Get<NumericUpDown>(settings, "numIntervalService").Value = 42;
                 startWithWindows.Checked = replaceTaskMgr.Checked = true;
                 apply.PerformClick();
                 Assert.True(applied);
                 Assert.Equal(2, cfg.IntervalRate);
+                Assert.Equal(42, cfg.IntervalService);
                 Assert.Equal(2f, MainFormTests.Get<ProcessInfo>(form, "ProcessInfo").ProcessRefreshRate);
                 Assert.EndsWith(" -silent", (string)Value(Registry.CurrentUser, RUN, form.Text));
                 Assert.Contains(Application.ExecutablePath, (string)Value(Registry.LocalMachine, TASKMGR, "Debugger"));
@@ -55,7 +59,10 @@ namespace DalvaRio.Tests.ProcessManager
             }
             finally
             {
-                form.Close();
+                using (RegistryKey run = Registry.CurrentUser.OpenSubKey(RUN, true))
+                    if (run != null) run.DeleteValue(form.Text, false);
+                Registry.LocalMachine.DeleteSubKey(TASKMGR, false);
+                MainFormTests.Close(form);
                 System.IO.Directory.Delete(home, true);
             }
         }

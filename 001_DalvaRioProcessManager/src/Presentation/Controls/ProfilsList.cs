@@ -24,7 +24,6 @@ namespace DalvaRio.ProcessManager.Presentation.Controls {
 
 		//Attributes
 		private ProfilManager ProfilManager;
-		private ServiceInfo ServiceInfo;
 
 		protected override void Dispose(bool disposing) {
 			if (disposing && (components != null)) {
@@ -133,7 +132,6 @@ namespace DalvaRio.ProcessManager.Presentation.Controls {
 		}
 		public void Init(ProfilManager pm, ServiceInfo si) {
 			this.ProfilManager = pm;
-			this.ServiceInfo = si;
 			ProfilManager.ProfilActivated += new ProfilActivatedEventHandler(ProfilManager_ProfilActivated);
 			ProfilManager.ProfilDesactivated += new ProfilDesactivatedEventHandler(ProfilManager_ProfilDesactivated);
 			foreach (Profil pro in ProfilManager.Profils) {

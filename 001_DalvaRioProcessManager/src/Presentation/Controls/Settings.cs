@@ -328,17 +328,21 @@ namespace DalvaRio.ProcessManager.Presentation.Controls {
 		/// </summary>
 		private void ApplyRegistry() {
 			string exe = "\"" + Application.ExecutablePath + "\"";
-			RegistryKey key = Registry.CurrentUser.CreateSubKey(RUN_KEY);
-			if (Config.StartWithWindows)
-				key.SetValue(Application.ProductName, exe + (Config.SilentStart ? " -silent" : ""));
+			SetRegistryValue(Registry.CurrentUser, RUN_KEY, Application.ProductName,
+				Config.StartWithWindows ? exe + (Config.SilentStart ? " -silent" : "") : null);
+			SetRegistryValue(Registry.LocalMachine, TASKMGR_KEY, "Debugger", Config.ReplaceTaskMgr ? exe : null);
+		}
+		/// <summary>
+		/// A null value removes the name; the key is only created to write a value.
+		/// </summary>
+		private static void SetRegistryValue(RegistryKey root, string path, string name, string value) {
+			RegistryKey key = (value != null) ? root.CreateSubKey(path) : root.OpenSubKey(path, true);
+			if (key == null)
+				return;
+			if (value != null)
+				key.SetValue(name, value);
 			else
-				key.DeleteValue(Application.ProductName, false);
-			key.Close();
-			key = Registry.LocalMachine.CreateSubKey(TASKMGR_KEY);
-			if (Config.ReplaceTaskMgr)
-				key.SetValue("Debugger", exe);
-			else
-				key.DeleteValue("Debugger", false);
+				key.DeleteValue(name, false);
 			key.Close();
 		}
 		#endregion

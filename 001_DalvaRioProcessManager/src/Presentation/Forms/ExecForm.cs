@@ -170,20 +170,6 @@ namespace DalvaRio.ProcessManager.Presentation.Forms {
 		#endregion
 
 		#region private handles
-		/// <summary>
-		/// Enter runs and Escape cancels, as the accept and cancel buttons of a dialog do.
-		/// </summary>
-		protected override bool ProcessDialogKey(Keys keyData) {
-			if (keyData == Keys.Enter && !cbCommand.DroppedDown) {
-				bRun_Click(this, EventArgs.Empty);
-				return true;
-			}
-			if (keyData == Keys.Escape && !cbCommand.DroppedDown) {
-				Close();
-				return true;
-			}
-			return base.ProcessDialogKey(keyData);
-		}
 		private void bBrowse_Click(object sender, EventArgs e) {
 			if (ofd.ShowDialog(this) == DialogResult.OK) {
 				cbCommand.Text = (ofd.FileName.IndexOf(' ') < 0) ? ofd.FileName : "\"" + ofd.FileName + "\"";
