@@ -10,8 +10,12 @@ fi
 export LD_LIBRARY_PATH="$root/stubs/native/bin${LD_LIBRARY_PATH:+:$LD_LIBRARY_PATH}"
 export PATH="$root/stubs/commands:$PATH"
 export MONO_IOMAP=all
-bash stubs/ldap/slapd.sh start
-trap 'bash stubs/ldap/slapd.sh stop' EXIT
+# Starts the domain controller for the domain tests, and stops it afterwards only if it
+# was not already running.
+if ! [ -f /tmp/dalvario-ldap/slapd.pid ] || ! kill -0 "$(cat /tmp/dalvario-ldap/slapd.pid)" 2>/dev/null; then
+  bash stubs/ldap/slapd.sh start || { echo "0 passed, 1 failed"; exit 1; }
+  trap 'bash stubs/ldap/slapd.sh stop' EXIT
+fi
 packages=$(dotnet nuget locals global-packages -l | sed 's/^global-packages: //')
 run=(mono "$packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe"
   tests/DalvaRio.Tests/bin/Debug/net48/DalvaRio.Tests.dll -noshadow "$@")

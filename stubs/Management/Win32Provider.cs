@@ -201,9 +201,12 @@ namespace System.Management
 			return null;
 		}
 
+		/// <summary>
+		/// The computer name is the host name up to its first dot, as Windows and Mono give it.
+		/// </summary>
 		internal static string HostName()
 		{
-			return Read("/proc/sys/kernel/hostname");
+			return Read("/proc/sys/kernel/hostname").Split('.')[0];
 		}
 
 		/// <summary>
