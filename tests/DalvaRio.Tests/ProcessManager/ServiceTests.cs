@@ -110,6 +110,12 @@ namespace DalvaRio.Tests
             Assert.Equal("Paused", ser.GetStatusString());
             Assert.Equal('T', State(pid));
 
+            // Start resumes a paused service in the same process.
+            ser.Start(false);
+            Assert.Equal("Running", ser.GetStatusString());
+            Assert.Contains(State(pid), "RS");
+            ser.Pause(false);
+
             ser.Stop(false);
             Assert.Equal("Stopped", ser.GetStatusString());
             Assert.Contains(State(pid), "Z-");

@@ -274,7 +274,11 @@ namespace DalvaRio.ProcessManager.Logic.Services
         /// </summary>
         void WaitForStarted(bool iterate)
         {
-            Controller.Start();
+            // A paused service is resumed; only a stopped one is started.
+            if (Controller.Status == ServiceControllerStatus.Paused)
+                Controller.Continue();
+            else
+                Controller.Start();
             Controller.WaitForStatus(ServiceControllerStatus.Running, TimeOut);
             Controller.Refresh();
             if (iterate)
