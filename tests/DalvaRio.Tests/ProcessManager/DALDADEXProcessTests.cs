@@ -9,7 +9,7 @@ namespace DalvaRio.Tests.ProcessManager
     public class DALDADEXProcessTests
     {
         [Fact]
-        public void GetProcessByID_AndParent_OfAChild_UntilTheRefreshAfterItsEnd()
+        public void GetProcessByID_AndParent_OfAChild_UntilTheSecondRefreshAfterItsEnd()
         {
             Process child = Process.Start("sleep", "30");
             DALDADEXProcess.RecreateHandle();
@@ -29,14 +29,17 @@ namespace DalvaRio.Tests.ProcessManager
             DALDADEXProcess.RefreshProcesses();
             DALDADEXProcess.ProcessTerminated -= handler;
             Assert.Equal(1, ended);
+            // A WMI end event that comes after that refresh still finds it, until the next one.
+            Assert.Same(pro, DALDADEXProcess.GetProcessByID(child.Id));
+            DALDADEXProcess.RefreshProcesses();
             Assert.Null(DALDADEXProcess.GetProcessByID(child.Id));
         }
 
         [Fact]
         public void CompleteProcessPath_OfAProcessWithoutExecutable_IsItsName()
         {
-            // The shell's child ends at once and stays a zombie, without executable.
-            ProcessStartInfo si = new ProcessStartInfo("sh", "-c \"sleep 0 & echo $!; exec sleep 30\"");
+            // The shell's child ends after a second and stays a zombie, without executable.
+            ProcessStartInfo si = new ProcessStartInfo("sh", "-c \"sleep 1 & echo $!; exec sleep 30\"");
             si.UseShellExecute = false;
             si.RedirectStandardOutput = true;
             Process host = Process.Start(si);

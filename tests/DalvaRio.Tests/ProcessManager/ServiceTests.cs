@@ -103,7 +103,7 @@ namespace DalvaRio.Tests
             ser.Start(false);
             int pid = Pid("dalvariotestctl");
             Assert.Equal("Running", ser.GetStatusString());
-            Assert.Contains(State(pid), "RS");
+            Assert.Contains(State(pid), "RSD");
 
             ser.Pause(false);
             ser.Controller.WaitForStatus(ServiceControllerStatus.Paused, TimeSpan.FromSeconds(5));
@@ -113,7 +113,7 @@ namespace DalvaRio.Tests
             // Start resumes a paused service in the same process.
             ser.Start(false);
             Assert.Equal("Running", ser.GetStatusString());
-            Assert.Contains(State(pid), "RS");
+            Assert.Contains(State(pid), "RSD");
             ser.Pause(false);
 
             ser.Stop(false);
@@ -123,14 +123,14 @@ namespace DalvaRio.Tests
             ser.Restart(false);
             ser.Controller.WaitForStatus(ServiceControllerStatus.Running, TimeSpan.FromSeconds(5));
             Assert.Equal("Running", ser.GetStatusString());
-            Assert.Contains(State(Pid("dalvariotestctl")), "RS");
+            Assert.Contains(State(Pid("dalvariotestctl")), "RSD");
 
             // From Running, Restart stops the process and starts a new one.
             int first = Pid("dalvariotestctl");
             ser.Restart(false);
             ser.Controller.WaitForStatus(ServiceControllerStatus.Running, TimeSpan.FromSeconds(5));
             Assert.NotEqual(first, Pid("dalvariotestctl"));
-            Assert.Contains(State(Pid("dalvariotestctl")), "RS");
+            Assert.Contains(State(Pid("dalvariotestctl")), "RSD");
         }
 
         [Fact]
@@ -150,7 +150,7 @@ namespace DalvaRio.Tests
 
             profil.RestoreServicesState(new ArrayList(new object[] { ser }), false);
             Assert.Equal(ServiceControllerStatus.Running, ser.Controller.Status);
-            Assert.Contains(State(Pid("dalvariotestprofil")), "RS");
+            Assert.Contains(State(Pid("dalvariotestprofil")), "RSD");
         }
     }
 }

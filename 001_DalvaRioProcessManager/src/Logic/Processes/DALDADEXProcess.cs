@@ -25,6 +25,10 @@ namespace DalvaRio.ProcessManager.Logic.Processes
 		private static ArrayList processes = new ArrayList();
 		private static Hashtable processesByID = new Hashtable();
 		/// <summary>
+		/// The processes the last RefreshProcesses found ended, still found by GetProcessByID.
+		/// </summary>
+		private static Hashtable endedByID = new Hashtable();
+		/// <summary>
 		/// The "handle": process id to parent process id, as /proc showed them at the last
 		/// RecreateHandle or RefreshProcesses. Null until one of them has run.
 		/// </summary>
@@ -175,6 +179,7 @@ namespace DalvaRio.ProcessManager.Logic.Processes
 			}
 
 			ArrayList ended = new ArrayList();
+			Hashtable endedTable = new Hashtable();
 			lock (sync)
 			{
 				foreach (DALDADEXProcess pro in processes)
@@ -182,10 +187,12 @@ namespace DalvaRio.ProcessManager.Logic.Processes
 					if (!table.Contains(pro.ID))
 					{
 						ended.Add(pro);
+						endedTable[pro.ID] = pro;
 					}
 				}
 				processes = list;
 				processesByID = table;
+				endedByID = endedTable;
 				parentIDs = parents;
 			}
 			foreach (DALDADEXProcess pro in ended)
@@ -210,12 +217,13 @@ namespace DalvaRio.ProcessManager.Logic.Processes
 
 		/// <summary>
 		/// Looks in the snapshot first, where an ended process stays until the next
-		/// RefreshProcesses. A running process newer than the snapshot gets a new wrapper, which
-		/// joins the snapshot. Null when no such process exists.
+		/// RefreshProcesses, then among those that refresh found ended. A running process newer
+		/// than the snapshot gets a new wrapper, which joins the snapshot. Null when no such
+		/// process exists.
 		/// </summary>
 		public static DALDADEXProcess GetProcessByID(int id)
 		{
-			DALDADEXProcess pro = (DALDADEXProcess)processesByID[id];
+			DALDADEXProcess pro = (DALDADEXProcess)(processesByID[id] ?? endedByID[id]);
 			if (pro != null)
 			{
 				return pro;
