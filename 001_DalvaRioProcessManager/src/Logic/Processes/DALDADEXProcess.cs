@@ -3,9 +3,8 @@ using System.Collections;
 using System.Diagnostics;
 using System.Drawing;
 using System.IO;
-using System.Runtime.InteropServices;
-using System.ServiceProcess;
-using System.Text;
+using System.Management;
+using DalvaRio.ProcessManager.Logic.Infos;
 
 namespace DalvaRio.ProcessManager.Logic.Processes
 {
@@ -29,22 +28,11 @@ namespace DalvaRio.ProcessManager.Logic.Processes
 		/// </summary>
 		private static Hashtable endedByID = new Hashtable();
 		/// <summary>
-		/// The "handle": process id to parent process id, as /proc showed them at the last
+		/// The "handle": process id to parent process id, as WMI gave them at the last
 		/// RecreateHandle or RefreshProcesses. Null until one of them has run.
 		/// </summary>
 		private static Hashtable parentIDs = null;
-		private static long lastCpuTotal = 0;
-		private static long lastCpuIdle = 0;
-
-		[DllImport("libc", EntryPoint = "readlink")]
-		static extern IntPtr readlink(string path, byte[] buf, IntPtr bufsiz);
-
-		/// <summary>
-		/// The buffer receives SERVICE_STATUS_PROCESS: nine ints, dwProcessId being the eighth.
-		/// </summary>
-		[DllImport("advapi32.dll", EntryPoint = "QueryServiceStatusEx")]
-		static extern bool QueryServiceStatusEx(IntPtr hService, int InfoLevel,
-			[In, Out] int[] buffer, int cbBufSize, out int pcbBytesNeeded);
+		private static PerformanceCounter cpuCounter = null;
 
 		private Process process;
 		private int id;
@@ -122,27 +110,14 @@ namespace DalvaRio.ProcessManager.Logic.Processes
 
 		private string ReadCompleteProcessPath()
 		{
-			// /proc/<pid>/exe links to the executable; where there is no /proc, MainModule gives it.
-			try
-			{
-				byte[] buf = new byte[4096];
-				int len = (int)readlink("/proc/" + this.id + "/exe", buf, (IntPtr)buf.Length);
-				if (len > 0)
-				{
-					return Encoding.UTF8.GetString(buf, 0, len);
-				}
-			}
-			catch (Exception)
-			{
-			}
 			try
 			{
 				return this.process.MainModule.FileName;
 			}
 			catch (Exception)
 			{
+				return this.processName;
 			}
-			return this.processName;
 		}
 
 		#region Static Members
@@ -154,7 +129,8 @@ namespace DalvaRio.ProcessManager.Logic.Processes
 		public static void RefreshProcesses()
 		{
 			Hashtable parents = ReadParentIDs();
-			Hashtable services = GetServicePIDs();
+			ServiceInfo services = new ServiceInfo();
+			services.Refresh();
 			ArrayList list = new ArrayList();
 			Hashtable table = new Hashtable();
 			foreach (Process p in Process.GetProcesses())
@@ -173,7 +149,7 @@ namespace DalvaRio.ProcessManager.Logic.Processes
 					}
 				}
 				pro.ParentProcessID = parents.Contains(pro.ID) ? (int)parents[pro.ID] : 0;
-				pro.ServiceProcess = services.Contains(pro.ID);
+				pro.ServiceProcess = services.Contain(pro.ID);
 				list.Add(pro);
 				table[pro.ID] = pro;
 			}
@@ -269,7 +245,7 @@ namespace DalvaRio.ProcessManager.Logic.Processes
 					}
 					catch (Exception)
 					{
-						// Ended since /proc was read.
+						// Ended since WMI was read.
 					}
 				}
 			}
@@ -289,41 +265,29 @@ namespace DalvaRio.ProcessManager.Logic.Processes
 		}
 
 		/// <summary>
-		/// True when a service of the service control manager runs in this process, linked by the
-		/// process id QueryServiceStatusEx gives, as ServiceInfo links them.
+		/// True when a service of the service control manager runs in this process, as ServiceInfo
+		/// links them.
 		/// </summary>
 		public static bool IsServiceProcess(DALDADEXProcess pro)
 		{
-			return GetServicePIDs().Contains(pro.ID);
+			ServiceInfo services = new ServiceInfo();
+			services.Refresh();
+			return services.Contain(pro.ID);
 		}
 
 		/// <summary>
-		/// The machine's total processor use in percent since the previous call (since start-up
-		/// for the first).
+		/// The machine's total processor use in percent since the previous read (0 at the first),
+		/// from the "Processor" performance counter.
 		/// </summary>
 		public static int CpuUsage
 		{
 			get
 			{
-				// First line of /proc/stat: "cpu user nice system idle iowait irq softirq steal
-				// guest guest_nice" in clock ticks; guest time is already counted in user and nice.
-				string line;
-				using (StreamReader sr = new StreamReader("/proc/stat"))
+				if (cpuCounter == null)
 				{
-					line = sr.ReadLine();
+					cpuCounter = new PerformanceCounter("Processor", "% Processor Time", "_Total", true);
 				}
-				string[] f = line.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
-				long total = 0;
-				for (int i = 1; i <= 8 && i < f.Length; i++)
-				{
-					total += Convert.ToInt64(f[i]);
-				}
-				long idle = Convert.ToInt64(f[4]) + Convert.ToInt64(f[5]);
-				long dtotal = total - lastCpuTotal;
-				long didle = idle - lastCpuIdle;
-				lastCpuTotal = total;
-				lastCpuIdle = idle;
-				return (dtotal > 0) ? (int)(100 * (dtotal - didle) / dtotal) : 0;
+				return (int)cpuCounter.NextValue();
 			}
 		}
 
@@ -343,51 +307,19 @@ namespace DalvaRio.ProcessManager.Logic.Processes
 		}
 
 		/// <summary>
-		/// Process id to parent process id for every process in /proc.
+		/// Process id to parent process id for every running process, as WMI's Win32_Process gives
+		/// them.
 		/// </summary>
 		private static Hashtable ReadParentIDs()
 		{
 			Hashtable parents = new Hashtable();
-			foreach (string dir in Directory.GetDirectories("/proc"))
+			ManagementObjectSearcher searcher = new ManagementObjectSearcher(new ObjectQuery("SELECT * FROM Win32_Process"));
+			foreach (ManagementObject obj in searcher.Get())
 			{
-				int pid;
-				if (!int.TryParse(Path.GetFileName(dir), out pid))
-				{
-					continue;
-				}
-				try
-				{
-					// "pid (name) state ppid ...": the name may hold spaces and parentheses, so the
-					// fields are counted from the last ')'.
-					string stat = File.ReadAllText(dir + "/stat");
-					string[] fields = stat.Substring(stat.LastIndexOf(')') + 2).Split(' ');
-					parents[pid] = Convert.ToInt32(fields[1]);
-				}
-				catch (IOException)
-				{
-					// Ended since the folder was listed.
-				}
+				// WMI gives both ids as uint32.
+				parents[(int)(UInt32)obj.Properties["ProcessId"].Value] = (int)(UInt32)obj.Properties["ParentProcessId"].Value;
 			}
 			return parents;
-		}
-
-		/// <summary>
-		/// The ids of the processes that host a service, as keys.
-		/// </summary>
-		private static Hashtable GetServicePIDs()
-		{
-			Hashtable pids = new Hashtable();
-			foreach (ServiceController service in ServiceController.GetServices())
-			{
-				int[] ssp = new int[9];
-				int t;
-				// InfoLevel 0 asks for SERVICE_STATUS_PROCESS; a stopped service gives pid 0.
-				if (QueryServiceStatusEx(service.ServiceHandle.DangerousGetHandle(), 0, ssp, ssp.Length * 4, out t) && ssp[7] > 0)
-				{
-					pids[ssp[7]] = true;
-				}
-			}
-			return pids;
 		}
 
 		#endregion

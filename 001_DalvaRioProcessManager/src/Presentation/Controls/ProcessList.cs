@@ -282,8 +282,6 @@ namespace DalvaRio.ProcessManager.Presentation.Controls {
 			grid.ClearSelection();
 			bool first=true;
 			foreach(DALDADEXProcess pro in processes) {
-				if(pro==null)
-					continue;
 				DataGridViewRow row=FindRow(pro.ID);
 				if(row==null)
 					continue;
@@ -362,7 +360,7 @@ namespace DalvaRio.ProcessManager.Presentation.Controls {
 		}
 		private void SetRowColor(DataGridViewRow row) {
 			DALDADEXProcess pro=(DALDADEXProcess)row.Tag;
-			if(pro.ServiceProcess || ServiceInfo.Contain(pro.ID))
+			if(pro.ServiceProcess)
 				row.DefaultCellStyle.ForeColor=Config.ServiceProcessColor;
 			else if(pro.KnownProcess)
 				row.DefaultCellStyle.ForeColor=Config.KnownProcessColor;

@@ -323,33 +323,31 @@ namespace DalvaRio.ProcessManager.Presentation.Controls {
 			grid.AlternatingRowsDefaultCellStyle.BackColor=Config.AlternateCellBackColor;
 		}
 		/// <summary>
-		/// Reads every service again and rebuilds the rows, keeping the selection, the sort and the
-		/// scroll position.
+		/// Reads every service again: rows are updated in place, rows of removed services go and
+		/// new services get a row.
 		/// </summary>
 		private void RefreshList() {
-			ArrayList selected=new ArrayList();
-			foreach(DataGridViewRow row in grid.SelectedRows)
-				selected.Add(row.Tag.ToString());
-			int first=grid.FirstDisplayedScrollingRowIndex;
 			ServiceInfo.Refresh();
-			grid.Rows.Clear();
-			foreach(DALDADEXService ser in ServiceInfo.Services) {
-				int ind=grid.Rows.Add();
-				SetRow(grid.Rows[ind],ser);
+			Hashtable services=new Hashtable();
+			foreach(DALDADEXService ser in ServiceInfo.Services)
+				services[ser.ServiceName]=ser;
+			for(int i=grid.Rows.Count-1;i>=0;i--) {
+				DALDADEXService ser=(DALDADEXService)services[grid.Rows[i].Cells[COL_SERVICENAME].Value];
+				if(ser==null) {
+					grid.Rows.RemoveAt(i);
+				} else {
+					SetRow(grid.Rows[i],ser);
+					services.Remove(ser.ServiceName);
+				}
 			}
-			if(grid.SortedColumn!=null)
-				grid.Sort(grid.SortedColumn,grid.SortOrder==SortOrder.Descending?System.ComponentModel.ListSortDirection.Descending:System.ComponentModel.ListSortDirection.Ascending);
-			grid.ClearSelection();
-			foreach(DataGridViewRow row in grid.Rows) {
-				if(selected.Contains(row.Tag.ToString()))
-					row.Selected=true;
+			foreach(DALDADEXService ser in services.Values) {
+				DataGridViewRow row=grid.Rows[grid.Rows.Add()];
+				row.Cells[COL_ICON].Value=ser.ServiceIcon.ToBitmap();
+				SetRow(row,ser);
 			}
-			if(first>=0 && first<grid.Rows.Count)
-				grid.FirstDisplayedScrollingRowIndex=first;
 		}
 		private void SetRow(DataGridViewRow row,DALDADEXService ser) {
 			row.Tag=ser;
-			row.Cells[COL_ICON].Value=ser.ServiceIcon.ToBitmap();
 			row.Cells[COL_NAME].Value=ser.Name;
 			row.Cells[COL_SERVICENAME].Value=ser.ServiceName;
 			row.Cells[COL_STATUS].Value=ser.GetStatusString();
@@ -456,10 +454,6 @@ namespace DalvaRio.ProcessManager.Presentation.Controls {
 				DALDADEXService ser=(DALDADEXService)row.Tag;
 				if(ser.AssociatedProcess!=null && ser.PID>0)
 					procs.Add(ser.AssociatedProcess);
-			}
-			if(procs.Count==0) {
-				ErrorBox.Show(this,"The selected service has no running process.");
-				return;
 			}
 			OnShowProcesses(new ProcessesEventArgs(procs));
 		}
