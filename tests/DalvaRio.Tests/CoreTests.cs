@@ -1,6 +1,5 @@
 using System.Drawing;
 using System.IO;
-using System.Resources;
 using System.Threading;
 using DalvaRio.Core;
 using DalvaRio.Core.Debuging;
@@ -49,13 +48,11 @@ namespace DalvaRio.Tests
         [Fact]
         public void IconCache_GetIconOfNoFile_IsTheDefaultExecutableIcon()
         {
-            ResourceManager resources = new ResourceManager("DalvaRio.Core.Resources", typeof(IconCache).Assembly);
-            Icon defaultExe = (Icon)resources.GetObject("defaultExeIcon");
             IconCache cache = new IconCache();
 
             Icon icon = cache.GetIcon("");
 
-            Assert.Equal(IconCache.SerializeIcon(defaultExe), IconCache.SerializeIcon(icon));
+            Assert.Equal(IconCacheShellTests.Default("defaultExeIcon"), IconCache.SerializeIcon(icon));
             Assert.Same(icon, cache.GetIcon(""));
         }
 

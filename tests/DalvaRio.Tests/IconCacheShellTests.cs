@@ -13,7 +13,7 @@ namespace DalvaRio.Tests
     /// </summary>
     public class IconCacheShellTests
     {
-        private static string Default(string name)
+        internal static string Default(string name)
         {
             ResourceManager resources = new ResourceManager("DalvaRio.Core.Resources", typeof(IconCache).Assembly);
             return IconCache.SerializeIcon((Icon)resources.GetObject(name));

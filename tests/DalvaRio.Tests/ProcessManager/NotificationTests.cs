@@ -14,18 +14,6 @@ namespace DalvaRio.Tests.ProcessManager
 {
     public class NotificationTests
     {
-        /// <summary>Runs the message loop until the condition holds or the seconds pass.</summary>
-        static bool PumpUntil(Func<bool> condition, int seconds)
-        {
-            DateTime end = DateTime.Now.AddSeconds(seconds);
-            while (!condition() && DateTime.Now < end)
-            {
-                Application.DoEvents();
-                System.Threading.Thread.Sleep(20);
-            }
-            return condition();
-        }
-
         [Fact]
         public void NewUnknownProcess_IsNotified_ItsLabelSelectsIt_AndItCloses()
         {
@@ -43,7 +31,7 @@ namespace DalvaRio.Tests.ProcessManager
 
                 known = Process.Start("sleep", "31");
                 unknown = Process.Start("tail", "-f /dev/null");
-                Assert.True(PumpUntil(() => notes.Contains(unknown.Id), 10));
+                Assert.True(ProcessListTests.Pump(() => notes.Contains(unknown.Id), 10000));
                 Assert.False(notes.Contains(known.Id));
 
                 ProcessNotificationForm note = (ProcessNotificationForm)notes[notes.IndexOf(unknown.Id)];
@@ -51,9 +39,9 @@ namespace DalvaRio.Tests.ProcessManager
                 typeof(LinkLabel).GetMethod("OnLinkClicked", BindingFlags.NonPublic | BindingFlags.Instance)
                     .Invoke(link, new object[] { new LinkLabelLinkClickedEventArgs(link.Links[0]) });
                 DataGridView grid = MainFormTests.Get<DataGridView>(MainFormTests.Get<ProcessList>(form, "ProcessList"), "grid");
-                Assert.True(PumpUntil(() => grid.SelectedRows.Count == 1 && (int)grid.SelectedRows[0].Cells[2].Value == unknown.Id, 5));
+                Assert.True(ProcessListTests.Pump(() => grid.SelectedRows.Count == 1 && (int)grid.SelectedRows[0].Cells[2].Value == unknown.Id, 5000));
 
-                Assert.True(PumpUntil(() => !notes.Contains(unknown.Id), 5));
+                Assert.True(ProcessListTests.Pump(() => !notes.Contains(unknown.Id), 5000));
                 Assert.True(note.IsDisposed);
             }
             finally
