@@ -33,7 +33,7 @@ namespace System.Management
 
 	/// <summary>
 	/// Runs a query: all instances of the FROM class, kept when they pass the one numeric
-	/// comparison of an optional WHERE (=, &lt;, &gt;, &lt;=, &gt;=).
+	/// comparison of an optional WHERE (= or &lt;=).
 	/// </summary>
 	public class ManagementObjectSearcher : System.ComponentModel.Component
 	{
@@ -46,7 +46,7 @@ namespace System.Management
 
 		public ManagementObjectCollection Get()
 		{
-			Match m = Regex.Match(query.QueryString, @"FROM\s+(\w+)(?:\s+WHERE\s+(\w+)\s*([<>]?=|<|>)\s*'?(\d+)'?)?\s*$", RegexOptions.IgnoreCase);
+			Match m = Regex.Match(query.QueryString, @"FROM\s+(\w+)(?:\s+WHERE\s+(\w+)\s*(<?=)\s*(\d+))?\s*$", RegexOptions.IgnoreCase);
 			if (!m.Success)
 			{
 				throw new ArgumentException("Invalid query", "query");
@@ -61,8 +61,7 @@ namespace System.Management
 			foreach (ManagementObject obj in all)
 			{
 				int c = Convert.ToInt64(obj.Properties[m.Groups[2].Value].Value).CompareTo(right);
-				string op = m.Groups[3].Value;
-				if (op.Contains("=") && c == 0 || op.Contains("<") && c < 0 || op.Contains(">") && c > 0)
+				if (c == 0 || m.Groups[3].Value == "<=" && c < 0)
 				{
 					kept.Add(obj);
 				}
