@@ -13,8 +13,6 @@ namespace System.DirectoryServices
 	/// </summary>
 	public enum SearchScope
 	{
-		Base = 0,
-		OneLevel = 1,
 		Subtree = 2
 	}
 

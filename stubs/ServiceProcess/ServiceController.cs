@@ -2,7 +2,7 @@
 // As on Windows, a service is the registry key HKLM\SYSTEM\CurrentControlSet\Services\<name>
 // (Type, Start, ImagePath, DisplayName, Description). Start runs ImagePath as a real process in
 // its own session and writes its process id to <temp>/dalvario-services/<name>.pid, where later
-// runs and the advapi32 stand-in (QueryServiceStatusEx) find it; the state comes from /proc.
+// runs find it; the state comes from the advapi32 stand-in (QueryServiceStatusEx), as on Windows.
 using System;
 using System.Collections;
 using System.Diagnostics;
@@ -28,6 +28,12 @@ namespace System.ServiceProcess
 
         [DllImport("libc")]
         private static extern int kill(int pid, int sig);
+
+        /// <summary>
+        /// Fills SERVICE_STATUS_PROCESS: nine ints, the state second and the process id eighth.
+        /// </summary>
+        [DllImport("advapi32.dll")]
+        private static extern bool QueryServiceStatusEx(IntPtr hService, int InfoLevel, [In, Out] int[] buffer, int cbBufSize, out int pcbBytesNeeded);
 
         public ServiceController(string name)
         {
@@ -177,26 +183,16 @@ namespace System.ServiceProcess
         }
 
         /// <summary>
-        /// The recorded process id, or 0 when none was recorded or the process has ended
-        /// (zombies included); paused tells whether it is stopped (state T).
+        /// The process id (0 when stopped, zombies included) and whether it is paused, as the
+        /// advapi32 stand-in's QueryServiceStatusEx reads them from the pid file and /proc.
         /// </summary>
         private int GetProcessId(out bool paused)
         {
-            paused = false;
-            string stat;
-            int pid;
-            try
-            {
-                pid = int.Parse(File.ReadAllText(PidFile).Trim());
-                stat = File.ReadAllText("/proc/" + pid + "/stat");
-            }
-            catch (IOException)
-            {
-                return 0;
-            }
-            char state = stat[stat.LastIndexOf(')') + 2];
-            paused = state == 'T';
-            return state == 'Z' ? 0 : pid;
+            int[] ssp = new int[9];
+            int needed;
+            QueryServiceStatusEx(ServiceHandle.DangerousGetHandle(), 0, ssp, ssp.Length * 4, out needed);
+            paused = ssp[1] == (int)ServiceControllerStatus.Paused;
+            return ssp[7];
         }
 
         private int Signal(int signal, string verb)
