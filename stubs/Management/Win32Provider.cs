@@ -99,7 +99,8 @@ namespace System.Management
 
 		/// <summary>
 		/// The process table: process id (UInt32) to its Win32_Process object. Processes that end
-		/// while being read are left out.
+		/// while being read are left out, and so are zombies (state Z): they have ended, so an
+		/// ended process is reported with the values it had while it ran.
 		/// </summary>
 		internal static Hashtable Processes()
 		{
@@ -123,6 +124,10 @@ namespace System.Management
 				// "pid (comm) state ppid ...": the name may itself hold spaces and parentheses.
 				int open = stat.IndexOf('('), close = stat.LastIndexOf(')');
 				string[] rest = stat.Substring(close + 2).Split(' ');
+				if (rest[0] == "Z")
+				{
+					continue;
+				}
 				ManagementObject p = new ManagementObject("Win32_Process");
 				p.Properties.Add("ProcessId", pid);
 				p.Properties.Add("ParentProcessId", uint.Parse(rest[1]));

@@ -43,28 +43,34 @@ namespace DalvaRio.Tests.ProcessManager
             return Grid(list).Rows.Cast<DataGridViewRow>().FirstOrDefault(r => (int)r.Cells["colPID"].Value == pid);
         }
 
+        /// <summary>
+        /// The sleep's parent exits at once, so once killed it stays a zombie until PID 1 reaps it:
+        /// its end is still reported, with its name.
+        /// </summary>
         [Fact]
         public void ShowsAStartedProcessUntilItEnds_AndRaisesStartedAndEnded()
         {
             ProcessInfo info = new ProcessInfo(0.5f);
             ProcessList list = new ProcessList();
             IntPtr handle = list.Handle;
-            Process sleep = null;
+            int pid = 0;
             ProcessEventArgs started = null, ended = null;
-            list.ProcessStarted += delegate(object s, ProcessEventArgs e) { if (sleep != null && e.Process.ID == sleep.Id) started = e; };
-            list.ProcessEnded += delegate(object s, ProcessEventArgs e) { if (sleep != null && e.PID == sleep.Id) ended = e; };
+            list.ProcessStarted += delegate(object s, ProcessEventArgs e) { if (pid != 0 && e.Process.ID == pid) started = e; };
+            list.ProcessEnded += delegate(object s, ProcessEventArgs e) { if (pid != 0 && e.PID == pid) ended = e; };
             list.Init(info, new KnownProcessList(), new ServiceInfo());
             info.Start();
             try
             {
-                sleep = Process.Start("sleep", "300");
-                Assert.True(Pump(() => started != null && Row(list, sleep.Id) != null, 5000));
+                ProcessStartInfo psi = new ProcessStartInfo("sh", "-c \"sleep 300 >/dev/null 2>&1 & echo $!\"");
+                psi.UseShellExecute = false;
+                psi.RedirectStandardOutput = true;
+                pid = int.Parse(Process.Start(psi).StandardOutput.ReadLine());
+                Assert.True(Pump(() => started != null && Row(list, pid) != null, 5000));
 
-                sleep.Kill();
-                sleep.WaitForExit();
-                Assert.True(Pump(() => ended != null && Row(list, sleep.Id) == null, 5000));
+                Process.GetProcessById(pid).Kill();
+                Assert.True(Pump(() => ended != null && Row(list, pid) == null, 5000));
                 Assert.Equal("sleep", ended.Name);
-                Assert.Equal(sleep.Id, ended.Process.ID);
+                Assert.Equal(pid, ended.Process.ID);
             }
             finally
             {
