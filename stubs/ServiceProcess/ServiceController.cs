@@ -5,8 +5,10 @@
 // runs find it; the state comes from the advapi32 stand-in (QueryServiceStatusEx), as on Windows.
 using System;
 using System.Collections;
+using System.ComponentModel;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Runtime.InteropServices;
 using System.Text;
 using System.Threading;
@@ -28,6 +30,9 @@ namespace System.ServiceProcess
 
         [DllImport("libc")]
         private static extern int kill(int pid, int sig);
+
+        [DllImport("libc")]
+        private static extern int access(string path, int mode);
 
         /// <summary>
         /// Fills SERVICE_STATUS_PROCESS: nine ints, the state second and the process id eighth.
@@ -118,17 +123,35 @@ namespace System.ServiceProcess
         /// which execs setsid, which execs the program, so the recorded id stays the program's and
         /// it outlives this process (Mono reaps it if it ends first). Like a Windows service it has
         /// no console: its standard streams go to /dev/null, so it holds no pipe of the caller's.
-        /// Disabled (Start 4) and running services cannot start.
+        /// Disabled (Start 4) and running services cannot start, nor can a program that is no
+        /// executable file (ERROR_FILE_NOT_FOUND when it is missing, as on Windows). Start returns
+        /// once the program itself runs, and fails when it ends before that.
         /// </summary>
         public void Start()
         {
             bool paused;
             if ((int)GetValue("Start", 3) == 4 || GetProcessId(out paused) != 0)
-                throw new InvalidOperationException("Cannot start service " + name + " on computer '.'.");
+                throw CannotStart(null);
+            string imagePath = GetValue("ImagePath", "").ToString().Trim();
+            string program = imagePath.StartsWith("\"") ? imagePath.Substring(1).Split('"')[0] : imagePath.Split(' ')[0];
+            if (!program.Contains("/"))
+                program = Array.ConvertAll(Environment.GetEnvironmentVariable("PATH").Split(':'), d => Path.Combine(d, program))
+                    .FirstOrDefault(f => access(f, 1) == 0) ?? program;
+            if (access(program, 1) != 0 || Directory.Exists(program))
+                throw CannotStart(new Win32Exception(File.Exists(program) ? 193 : 2));
             ProcessStartInfo psi = new ProcessStartInfo("/bin/sh",
-                "-c \"exec setsid \\\"$0\\\" \\\"$@\\\" </dev/null >/dev/null 2>&1\" " + GetValue("ImagePath", ""));
+                "-c \"exec setsid \\\"$0\\\" \\\"$@\\\" </dev/null >/dev/null 2>&1\" " + imagePath);
             psi.UseShellExecute = false;
             Process p = Process.Start(psi);
+            // The command line is this process's until the child execs sh, then sh's, setsid's and
+            // the program's; it reads empty while one of them execs the next, and once it ended.
+            string cmdline, own = ReadCmdline(Process.GetCurrentProcess().Id);
+            while ((cmdline = ReadCmdline(p.Id)) == own || cmdline == "" || cmdline.StartsWith("/bin/sh\0-c\0exec setsid ") || cmdline.StartsWith("setsid\0"))
+            {
+                if (p.HasExited)
+                    throw CannotStart(new Win32Exception(1067));
+                Thread.Sleep(10);
+            }
             Directory.CreateDirectory(Path.GetDirectoryName(PidFile));
             File.WriteAllText(PidFile, p.Id.ToString());
         }
@@ -193,6 +216,23 @@ namespace System.ServiceProcess
             QueryServiceStatusEx(ServiceHandle.DangerousGetHandle(), 0, ssp, ssp.Length * 4, out needed);
             paused = ssp[1] == (int)ServiceControllerStatus.Paused;
             return ssp[7];
+        }
+
+        private InvalidOperationException CannotStart(Exception inner)
+        {
+            return new InvalidOperationException("Cannot start service " + name + " on computer '.'.", inner);
+        }
+
+        private static string ReadCmdline(int pid)
+        {
+            try
+            {
+                return File.ReadAllText("/proc/" + pid + "/cmdline");
+            }
+            catch (IOException)
+            {
+                return "";
+            }
         }
 
         private int Signal(int signal, string verb)

@@ -1,39 +1,27 @@
 using System;
-using System.IO;
 using System.Linq;
-using System.ServiceProcess;
 using System.Windows.Forms;
 using DalvaRio.ProcessManager.Logic.Infos;
 using DalvaRio.ProcessManager.Logic.Processes;
 using DalvaRio.ProcessManager.Presentation.Controls;
-using Microsoft.Win32;
 using Xunit;
 
 namespace DalvaRio.Tests.ProcessManager
 {
-    // Registers its own service around sleep and removes it, its process and its pid file.
+    // Registers its own service around sleep, found in PATH, and removes it afterwards.
     public class ServiceListTests : IDisposable
     {
         private const string Name = "dalvariotestlist";
-        private const string Key = "SYSTEM\\CurrentControlSet\\Services\\" + Name;
-        private static readonly string PidFile = Path.Combine(Path.GetTempPath(), "dalvario-services", Name + ".pid");
+        private TestServices services = new TestServices();
 
         public ServiceListTests()
         {
-            RegistryKey k = Registry.LocalMachine.CreateSubKey(Key);
-            k.SetValue("Type", 16, RegistryValueKind.DWord);
-            k.SetValue("Start", 3, RegistryValueKind.DWord);
-            k.SetValue("ImagePath", "/bin/sleep 60");
-            k.Close();
+            services.Register(Name, "sleep 60");
         }
 
         public void Dispose()
         {
-            ServiceController sc = new ServiceController(Name);
-            if (sc.Status != ServiceControllerStatus.Stopped)
-                sc.Stop();
-            Registry.LocalMachine.DeleteSubKeyTree(Key);
-            File.Delete(PidFile);
+            services.Dispose();
         }
 
         private static DataGridViewRow Row(ServiceList list)
@@ -65,7 +53,7 @@ namespace DalvaRio.Tests.ProcessManager
             {
                 Act(list, "Start", "Running");
                 int pid = (int)Row(list).Cells["colPID"].Value;
-                Assert.Equal(int.Parse(File.ReadAllText(PidFile)), pid);
+                Assert.Equal(TestServices.Pid(Name), pid);
 
                 ProcessListTests.Click(list, "Show process");
                 Assert.Equal(pid, ((DALDADEXProcess)shown.Processes[0]).ID);

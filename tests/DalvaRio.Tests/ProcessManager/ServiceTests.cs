@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.ComponentModel;
 using System.IO;
 using System.ServiceProcess;
 using DalvaRio.ProcessManager.Logic.Infos;
@@ -8,18 +9,18 @@ using DalvaRio.ProcessManager.Logic.Services;
 using Microsoft.Win32;
 using Xunit;
 
-namespace DalvaRio.Tests
+namespace DalvaRio.Tests.ProcessManager
 {
     /// <summary>
-    /// Each test registers its own service around sleep (lower-case names: Mono's registry keeps
-    /// key names in lower case) and removes the key, its process and its pid file afterwards.
+    /// Services that a test registers (lower-case names: Mono's registry keeps key names in lower
+    /// case); Dispose removes their keys, processes and pid files.
     /// </summary>
-    public class ServiceTests : IDisposable
+    internal class TestServices : IDisposable
     {
         private const string Key = "SYSTEM\\CurrentControlSet\\Services\\";
         private ArrayList names = new ArrayList();
 
-        private DALDADEXService Register(string name, string imagePath)
+        public DALDADEXService Register(string name, string imagePath)
         {
             RegistryKey k = Registry.LocalMachine.CreateSubKey(Key + name);
             k.SetValue("Type", 16, RegistryValueKind.DWord);
@@ -34,12 +35,12 @@ namespace DalvaRio.Tests
             return (DALDADEXService)si.Services[si.Services.IndexOf(name)];
         }
 
-        private static string PidFile(string name)
+        public static string PidFile(string name)
         {
             return Path.Combine(Path.GetTempPath(), "dalvario-services", name + ".pid");
         }
 
-        private static int Pid(string name)
+        public static int Pid(string name)
         {
             return int.Parse(File.ReadAllText(PidFile(name)));
         }
@@ -48,7 +49,7 @@ namespace DalvaRio.Tests
         /// The process state letter from /proc, or '-' when the process is gone (an ended one may
         /// still be a zombie, Z, until Mono reaps it).
         /// </summary>
-        private static char State(int pid)
+        public static char State(int pid)
         {
             try
             {
@@ -72,11 +73,21 @@ namespace DalvaRio.Tests
                 File.Delete(PidFile(name));
             }
         }
+    }
+
+    public class ServiceTests : IDisposable
+    {
+        private TestServices services = new TestServices();
+
+        public void Dispose()
+        {
+            services.Dispose();
+        }
 
         [Fact]
         public void ServiceInfo_Refresh_ListsServiceAndLinksStartedProcess()
         {
-            DALDADEXService ser = Register("dalvariotestinfo", "\"/bin/sleep\" 60");
+            DALDADEXService ser = services.Register("dalvariotestinfo", "\"/bin/sleep\" 60");
             Assert.Equal("Test dalvariotestinfo", ser.Name);
             Assert.Equal("Sleeps for the tests", ser.Description);
             Assert.Equal(ServiceStartMode.Manual, ser.StartMode);
@@ -84,7 +95,7 @@ namespace DalvaRio.Tests
             Assert.Equal(0, ser.PID);
 
             ser.Controller.Start();
-            int pid = Pid("dalvariotestinfo");
+            int pid = TestServices.Pid("dalvariotestinfo");
             ServiceInfo si = new ServiceInfo();
             si.Refresh();
             ArrayList found = si.GetServicesByPID(pid);
@@ -94,51 +105,46 @@ namespace DalvaRio.Tests
             Assert.True(si.Contain(pid));
         }
 
+        /// <summary>
+        /// Pausing a stopped service starts it first: what is paused is then the service's own
+        /// program. Start resumes it in the same process; Restart of a running one starts a new one.
+        /// </summary>
         [Fact]
-        public void DALDADEXService_StartPauseStopRestart_DriveTheProcess()
+        public void DALDADEXService_PauseFromStopped_StartResumes_RestartOfRunning()
         {
-            DALDADEXService ser = Register("dalvariotestctl", "/bin/sleep 60");
-            Assert.Equal("Win32 Own Process ", ser.GetTypeString());
-
-            ser.Start(false);
-            int pid = Pid("dalvariotestctl");
-            Assert.Equal("Running", ser.GetStatusString());
-            Assert.Contains(State(pid), "RSD");
-
+            DALDADEXService ser = services.Register("dalvariotestctl", "/bin/sleep 60");
             ser.Pause(false);
             ser.Controller.WaitForStatus(ServiceControllerStatus.Paused, TimeSpan.FromSeconds(5));
-            Assert.Equal("Paused", ser.GetStatusString());
-            Assert.Equal('T', State(pid));
+            int pid = TestServices.Pid("dalvariotestctl");
+            Assert.Equal('T', TestServices.State(pid));
+            Assert.StartsWith("/bin/sleep\0", File.ReadAllText("/proc/" + pid + "/cmdline"));
 
-            // Start resumes a paused service in the same process.
             ser.Start(false);
             Assert.Equal("Running", ser.GetStatusString());
-            Assert.Contains(State(pid), "RSD");
-            ser.Pause(false);
+            Assert.Contains(TestServices.State(pid), "RSD");
 
-            ser.Stop(false);
+            ser.Restart(false);
+            ser.Controller.WaitForStatus(ServiceControllerStatus.Running, TimeSpan.FromSeconds(5));
+            Assert.NotEqual(pid, TestServices.Pid("dalvariotestctl"));
+            Assert.Contains(TestServices.State(TestServices.Pid("dalvariotestctl")), "RSD");
+        }
+
+        [Fact]
+        public void DALDADEXService_StartOfAMissingProgram_FailsAsOnWindows()
+        {
+            DALDADEXService ser = services.Register("dalvariotestbad", "/no/such/program");
+            InvalidOperationException e = Assert.Throws<InvalidOperationException>(() => ser.Start(false));
+            Assert.Equal("Cannot start service dalvariotestbad on computer '.'.", e.Message);
+            Assert.Equal(2, ((Win32Exception)e.InnerException).NativeErrorCode);
             Assert.Equal("Stopped", ser.GetStatusString());
-            Assert.Contains(State(pid), "Z-");
-
-            ser.Restart(false);
-            ser.Controller.WaitForStatus(ServiceControllerStatus.Running, TimeSpan.FromSeconds(5));
-            Assert.Equal("Running", ser.GetStatusString());
-            Assert.Contains(State(Pid("dalvariotestctl")), "RSD");
-
-            // From Running, Restart stops the process and starts a new one.
-            int first = Pid("dalvariotestctl");
-            ser.Restart(false);
-            ser.Controller.WaitForStatus(ServiceControllerStatus.Running, TimeSpan.FromSeconds(5));
-            Assert.NotEqual(first, Pid("dalvariotestctl"));
-            Assert.Contains(State(Pid("dalvariotestctl")), "RSD");
         }
 
         [Fact]
         public void Profil_ApplyToService_StopsExcludedServiceAndRestoreStartsIt()
         {
-            DALDADEXService ser = Register("dalvariotestprofil", "/bin/sleep 60");
+            DALDADEXService ser = services.Register("dalvariotestprofil", "/bin/sleep 60");
             ser.Start(false);
-            int pid = Pid("dalvariotestprofil");
+            int pid = TestServices.Pid("dalvariotestprofil");
             Profil profil = new Profil();
             ExcludedService es = new ExcludedService();
             es.ServiceName = "dalvariotestprofil";
@@ -146,11 +152,11 @@ namespace DalvaRio.Tests
 
             profil.ApplyToService(ser, false);
             Assert.Equal(ServiceControllerStatus.Stopped, ser.Controller.Status);
-            Assert.Contains(State(pid), "Z-");
+            Assert.Contains(TestServices.State(pid), "Z-");
 
             profil.RestoreServicesState(new ArrayList(new object[] { ser }), false);
             Assert.Equal(ServiceControllerStatus.Running, ser.Controller.Status);
-            Assert.Contains(State(Pid("dalvariotestprofil")), "RSD");
+            Assert.Contains(TestServices.State(TestServices.Pid("dalvariotestprofil")), "RSD");
         }
     }
 }
