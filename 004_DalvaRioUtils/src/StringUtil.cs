@@ -77,10 +77,9 @@ namespace DalvaRio.Utils
 
                 string s;
                 s = content.Substring(idxStart, idxEnd - idxStart);
-                // Skips one character past the end marker, so an end marker that overlaps the next
-                // start marker can hide the next match. Example: "[a][b]" with start "[" and end
-                // "]" returns "a" with idxNext 4, and the next call returns "b".
-                idxNext = idxEnd + 1;
+                // The next search starts right after the end marker. Example: "[a][b]" with start
+                // "[" and end "]" returns "a" with idxNext 3, and the next call returns "b".
+                idxNext = idxEnd;
                 // Strips both markers from the slice; with start "<b>" and end "</b>", "<b>x</b>"
                 // yields "x".
                 s = s.Substring(start.Length, s.Length - start.Length - end.Length);

@@ -50,8 +50,8 @@ namespace DalvaRio.Tests
         public void StringUtil_GetBetween_MatchFatalAndMiss()
         {
             int next;
-            Assert.Equal("a", StringUtil.GetBetween("[a] [b]", 0, "[", "]", "", "def", out next));
-            Assert.Equal("b", StringUtil.GetBetween("[a] [b]", next, "[", "]", "", "def", out next));
+            Assert.Equal("a", StringUtil.GetBetween("[a][b]", 0, "[", "]", "", "def", out next));
+            Assert.Equal("b", StringUtil.GetBetween("[a][b]", next, "[", "]", "", "def", out next));
             Assert.Equal("def", StringUtil.GetBetween("<b>x!</b>", 0, "<b>", "</b>", "!", "def", out next));
             Assert.Equal(-1, next);
             Assert.Equal("def", StringUtil.GetBetween("no markers", 0, "[", "]", "", "def", out next));
