@@ -124,6 +124,44 @@ namespace DalvaRio.Tests.ProcessManager
         }
 
         /// <summary>
+        /// Kill ends the processes named in its confirmation, though the selection changes (as a
+        /// refresh may change it) while the confirmation is open.
+        /// </summary>
+        [Fact]
+        public void Kill_EndsTheConfirmedProcesses()
+        {
+            ProcessList list = new ProcessList();
+            list.Init(new ProcessInfo(), new KnownProcessList(), new ServiceInfo());
+            Process named = Process.Start("sleep", "300"), other = Process.Start("sleep", "300");
+            System.Windows.Forms.Timer answer = new System.Windows.Forms.Timer { Interval = 100 };
+            answer.Tick += delegate
+            {
+                Form box = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Modal);
+                if (box == null)
+                    return;
+                answer.Stop();
+                list.SetSelectedProcesses(new ArrayList { DALDADEXProcess.GetProcessByID(other.Id) });
+                box.DialogResult = DialogResult.Yes;
+            };
+            try
+            {
+                list.Resume();
+                list.SetSelectedProcesses(new ArrayList { DALDADEXProcess.GetProcessByID(named.Id) });
+                answer.Start();
+                Click(list, "Kill");
+                Assert.True(named.WaitForExit(5000));
+                Assert.False(other.HasExited);
+            }
+            finally
+            {
+                answer.Dispose();
+                foreach (Process p in new[] { named, other })
+                    if (!p.HasExited) p.Kill();
+                list.Dispose();
+            }
+        }
+
+        /// <summary>
         /// What ConfigIO saves is the grid's current order. (Mono's DataGridView neither lets users
         /// drag columns nor shifts the others when DisplayIndex is set: applying is .NET only.)
         /// </summary>

@@ -431,12 +431,16 @@ namespace DalvaRio.ProcessManager.Presentation.Controls {
 			if(grid.SelectedRows.Count==0)
 				return;
 			string names="";
-			foreach(DataGridViewRow row in grid.SelectedRows)
+			// The refresh may change the selection while the confirmation is open, so exactly the
+			// processes named in it are killed.
+			ArrayList processes=new ArrayList();
+			foreach(DataGridViewRow row in grid.SelectedRows) {
+				processes.Add(row.Tag);
 				names+="\n"+((DALDADEXProcess)row.Tag).ProcessName+" ("+((DALDADEXProcess)row.Tag).ID+")";
+			}
 			if(WarningBox.ShowYesNo(this,"Do you really want to kill these processes?"+names)!=DialogResult.Yes)
 				return;
-			foreach(DataGridViewRow row in grid.SelectedRows) {
-				DALDADEXProcess pro=(DALDADEXProcess)row.Tag;
+			foreach(DALDADEXProcess pro in processes) {
 				try {
 					pro.Kill();
 				} catch(Exception ex) {
