@@ -16,6 +16,10 @@ if ! [ -f /tmp/dalvario-ldap/slapd.pid ] || ! kill -0 "$(cat /tmp/dalvario-ldap/
   bash stubs/ldap/slapd.sh start || { echo "0 passed, 1 failed"; exit 1; }
   trap 'bash stubs/ldap/slapd.sh stop' EXIT
 fi
+# The activity log's print test prints to a file through an installed printer: Debian's cupsd
+# with its PDF printer when there is none.
+pgrep -x cupsd >/dev/null || /usr/sbin/cupsd || { echo "0 passed, 1 failed"; exit 1; }
+lpstat -p 2>/dev/null | grep -q . || lpadmin -p PDF -E -v cups-pdf:/ -m lsb/usr/cups-pdf/CUPS-PDF_opt.ppd 2>/dev/null
 packages=$(dotnet nuget locals global-packages -l | sed 's/^global-packages: //')
 run=(mono "$packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe"
   tests/DalvaRio.Tests/bin/Debug/net48/DalvaRio.Tests.dll -noshadow "$@")
