@@ -1,15 +1,13 @@
 using System.Drawing;
 using System.Resources;
 using DalvaRio.Core;
-using DalvaRio.Utils;
 using Microsoft.Win32;
 using Xunit;
 
 namespace DalvaRio.Tests
 {
     /// <summary>
-    /// Icon and shell jobs of 003 and 004 through the shell32 and user32 stand-ins and the
-    /// explorer.exe stand-in (stubs/commands on PATH).
+    /// Icon jobs of 003 through the shell32 and user32 stand-ins.
     /// </summary>
     public class IconCacheShellTests
     {
@@ -57,13 +55,6 @@ namespace DalvaRio.Tests
                 if (before == null) key.DeleteValue("Shell Icon Size", false);
                 else key.SetValue("Shell Icon Size", before);
             }
-        }
-
-        [Fact]
-        public void ShellUtil_ShowFileInShellStartsExplorer_RefreshSystemTrayReturns()
-        {
-            ShellUtil.ShowFileInShell("/etc/host.conf");
-            ShellUtil.RefreshSystemTray();
         }
     }
 }

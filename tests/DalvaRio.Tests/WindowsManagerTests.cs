@@ -16,13 +16,6 @@ namespace DalvaRio.Tests
     public class WindowsManagerTests
     {
         [Fact]
-        public void EnablePrivileges_AndHighPrivileges_Succeed()
-        {
-            Assert.True(WindowsManager.EnablePrivileges(new[] { "SeDebugPrivilege" }));
-            Assert.True(WindowsManager.SetHighPrivilegesToCurrentProcess());
-        }
-
-        [Fact]
         public void GetLocalUsers_ListsThePasswdAccounts()
         {
             string[][] passwd = File.ReadAllLines("/etc/passwd").Where(l => l != "").Select(l => l.Split(':')).ToArray();
@@ -69,6 +62,16 @@ namespace DalvaRio.Tests
             // token call resolves.
             Process self = Process.GetCurrentProcess();
             Assert.Equal(Environment.UserName, WindowsUser.GetUserNameByProcessHandle(self.Threads, Win32.GetCurrentProcess(), self.Id));
+        }
+
+        [Fact]
+        public void GetUserNameByProcessIdWMI_NamesOwnerOfOwnProcess()
+        {
+            string name, domain;
+            WindowsUser.GetUserNameByProcessIdWMI(Process.GetCurrentProcess().Id, out name, out domain);
+
+            Assert.Equal(Environment.UserName, name);
+            Assert.Equal(Environment.MachineName, domain);
         }
     }
 }

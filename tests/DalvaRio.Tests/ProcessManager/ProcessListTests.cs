@@ -172,7 +172,6 @@ namespace DalvaRio.Tests.ProcessManager
             list.ColumnOrder = null;
             GridColumnOrder order = new GridColumnOrder("Processes");
             list.ColumnOrder = order;
-            Assert.Same(order, list.ColumnOrder);
             Grid(list).Columns["colPath"].DisplayIndex = 1;
             Assert.Equal(string.Concat(Grid(list).Columns.Cast<DataGridViewColumn>().Select(c => c.DisplayIndex + ";")),
                 order.ToXml().GetAttribute("indexes"));

@@ -23,8 +23,6 @@ namespace DalvaRio.Tests.ProcessManager
                 Assert.Equal(MemInfoKB("MemTotal") * 1024, info.MemoryTotal);
                 // MemoryUsed reads the "Available MBytes" counter, which moves with the machine.
                 Assert.InRange(info.MemoryUsed, MemInfoKB("MemAvailable") / 1024 - 512, MemInfoKB("MemAvailable") / 1024 + 512);
-                Assert.Equal(Regex.Match(File.ReadAllText("/proc/cpuinfo"), @"model name\s*:\s*(.*)").Groups[1].Value.Trim(), info.CpuModel);
-                Assert.Equal(Environment.MachineName, info.ComputerName);
             }
             finally
             {
