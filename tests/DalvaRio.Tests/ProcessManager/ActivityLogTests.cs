@@ -2,7 +2,6 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Windows.Forms;
 using DalvaRio.ProcessManager.Logic.Infos;
 using DalvaRio.ProcessManager.Logic.Profils;
@@ -59,23 +58,17 @@ namespace DalvaRio.Tests.ProcessManager
         {
             ActivityLog log = Open(new ProcessInfo());
             string file = Path.Combine(Path.GetTempPath(), "dalvario-log-" + Guid.NewGuid() + ".ps");
-            Timer answer = new Timer { Interval = 100 };
-            answer.Tick += delegate
+            Timer answer = ProcessListTests.AnswerModal(dialog =>
             {
-                Form dialog = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Modal);
-                if (dialog == null)
-                    return;
-                answer.Stop();
-                PrintDialog pd = (PrintDialog)typeof(ActivityLog).GetField("pd", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(log);
+                PrintDialog pd = MainFormTests.Get<PrintDialog>(log, "pd");
                 pd.PrinterSettings.PrintToFile = true;
                 pd.PrinterSettings.PrintFileName = file;
                 dialog.DialogResult = DialogResult.OK;
-            };
+            });
             try
             {
                 ProcessListTests.Click(log, "Activate");
                 ProcessListTests.Click(log, "Desactivate");
-                answer.Start();
                 ProcessListTests.Click(log, "Print...");
                 ProcessStartInfo gs = new ProcessStartInfo("gs", "-q -dNOPAUSE -dBATCH -sDEVICE=txtwrite -sOutputFile=- " + file);
                 gs.UseShellExecute = false;

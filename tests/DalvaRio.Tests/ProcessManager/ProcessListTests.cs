@@ -38,6 +38,24 @@ namespace DalvaRio.Tests.ProcessManager
             return true;
         }
 
+        /// <summary>
+        /// Calls answer with the first modal form that opens, from a timer of this thread.
+        /// </summary>
+        internal static System.Windows.Forms.Timer AnswerModal(Action<Form> answer)
+        {
+            System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 100 };
+            timer.Tick += delegate
+            {
+                Form modal = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Modal);
+                if (modal == null)
+                    return;
+                timer.Stop();
+                answer(modal);
+            };
+            timer.Start();
+            return timer;
+        }
+
         private static DataGridViewRow Row(ProcessList list, int pid)
         {
             return Grid(list).Rows.Cast<DataGridViewRow>().FirstOrDefault(r => (int)r.Cells["colPID"].Value == pid);
@@ -133,21 +151,15 @@ namespace DalvaRio.Tests.ProcessManager
             ProcessList list = new ProcessList();
             list.Init(new ProcessInfo(), new KnownProcessList(), new ServiceInfo());
             Process named = Process.Start("sleep", "300"), other = Process.Start("sleep", "300");
-            System.Windows.Forms.Timer answer = new System.Windows.Forms.Timer { Interval = 100 };
-            answer.Tick += delegate
+            System.Windows.Forms.Timer answer = AnswerModal(box =>
             {
-                Form box = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Modal);
-                if (box == null)
-                    return;
-                answer.Stop();
                 list.SetSelectedProcesses(new ArrayList { DALDADEXProcess.GetProcessByID(other.Id) });
                 box.DialogResult = DialogResult.Yes;
-            };
+            });
             try
             {
                 list.Resume();
                 list.SetSelectedProcesses(new ArrayList { DALDADEXProcess.GetProcessByID(named.Id) });
-                answer.Start();
                 Click(list, "Kill");
                 Assert.True(named.WaitForExit(5000));
                 Assert.False(other.HasExited);
