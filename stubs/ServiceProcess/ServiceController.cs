@@ -135,7 +135,7 @@ namespace System.ServiceProcess
             string imagePath = GetValue("ImagePath", "").ToString().Trim();
             string program = imagePath.StartsWith("\"") ? imagePath.Substring(1).Split('"')[0] : imagePath.Split(' ')[0];
             if (!program.Contains("/"))
-                program = Array.ConvertAll(Environment.GetEnvironmentVariable("PATH").Split(':'), d => Path.Combine(d, program))
+                program = Environment.GetEnvironmentVariable("PATH").Split(':').Select(d => Path.Combine(d, program))
                     .FirstOrDefault(f => access(f, 1) == 0) ?? program;
             if (access(program, 1) != 0 || Directory.Exists(program))
                 throw CannotStart(new Win32Exception(File.Exists(program) ? 193 : 2));
