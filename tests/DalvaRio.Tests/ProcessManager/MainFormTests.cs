@@ -19,8 +19,14 @@ namespace DalvaRio.Tests.ProcessManager
         /// <summary>Shows a MainForm whose default config folder lies in a new temporary folder.</summary>
         internal static MainForm Open(out string configHome)
         {
-            oldConfigHome = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
             configHome = Path.Combine(Path.GetTempPath(), "dalvario-main-" + Guid.NewGuid());
+            return Open(configHome);
+        }
+
+        /// <summary>Shows a MainForm whose default config folder lies in configHome.</summary>
+        internal static MainForm Open(string configHome)
+        {
+            oldConfigHome = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", configHome);
             MainForm form = new MainForm();
             form.Init();
@@ -67,6 +73,7 @@ namespace DalvaRio.Tests.ProcessManager
                         Assert.Equal(i == j, Get<Control>(form, panels[j]).Visible);
                 }
                 Get<Config>(form, "Config").IntervalProcess = 9;
+                Get<Config>(form, "Config").IntervalRate = 0;
             }
             finally
             {
@@ -83,6 +90,18 @@ namespace DalvaRio.Tests.ProcessManager
                 Assert.Equal(9, back.IntervalProcess);
                 Assert.NotNull(back.GetGridColumnOrder("Processes"));
                 Assert.NotNull(back.GetGridColumnOrder("Services"));
+
+                // The next start applies the saved intervals.
+                form = Open(home);
+                try
+                {
+                    Assert.Equal(0.5f, Get<ProcessInfo>(form, "ProcessInfo").ProcessRefreshRate);
+                    Assert.Equal(9000, Get<Timer>(Get<ProcessList>(form, "ProcessList"), "timerRefresh").Interval);
+                }
+                finally
+                {
+                    Close(form);
+                }
             }
             finally
             {

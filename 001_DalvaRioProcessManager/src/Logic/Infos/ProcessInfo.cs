@@ -86,8 +86,12 @@ namespace DalvaRio.ProcessManager.Logic.Infos
 			string wmiQueryString = "SELECT *  FROM __InstanceOperationEvent WITHIN  " + refreshRateString + " WHERE TargetInstance ISA 'Win32_Process'";
 			// "." gives the local scope "\\.\root\CIMV2". "srv1" gives "\\srv1\root\CIMV2".
 			string scope = "\\\\" + machineName + "\\root\\CIMV2";
-			// The running watcher is stopped before the field is replaced.
+			// The running watcher is stopped and released before the field is replaced.
 			Stop();
+			if (watcher != null)
+			{
+				watcher.Dispose();
+			}
 
 			watcher = new ManagementEventWatcher(scope,wmiQueryString);
 			watcher.EventArrived+=new EventArrivedEventHandler(OnEventArrived);
@@ -151,7 +155,8 @@ namespace DalvaRio.ProcessManager.Logic.Infos
 						ManagementBaseObject ob = (ManagementBaseObject)e.NewEvent.Properties["TargetInstance"].Value;
 						int ParentProID = (int)(UInt32)ob.Properties["ProcessId"].Value;
 						UInt32 ServiceProcessID = (UInt32)ob.Properties["ParentProcessId"].Value;
-						string ExecutablePath = ob.Properties["ExecutablePath"].Value.ToString();
+						// WMI gives no path for system and other users' processes.
+						string ExecutablePath = (string)ob.Properties["ExecutablePath"].Value;
 
 						DALDADEXProcess pro;
 						pro = DALDADEXProcess.GetProcessByID(ParentProID);
@@ -201,6 +206,7 @@ namespace DalvaRio.ProcessManager.Logic.Infos
 				watcher.Stop();
 			}
 			watcher.Dispose();
+			DALDADEXProcess.ProcessTerminated-=new ProcessEventHandler(DALDADEXProcess2_ProcessTerminated);
 			this.OnDisposed();
 		}
 		protected void OnDisposed()

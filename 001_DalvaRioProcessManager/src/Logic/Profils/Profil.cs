@@ -20,9 +20,9 @@ namespace DalvaRio.ProcessManager.Logic.Profils
 	public class Profil:ICloneable
 	{
 		/// <summary>
-		/// Stays Inactive until ActivationThreadLoop has finished, and Active until
-		/// DesactivationThreadLoop has finished. Activate and Desactivate act only from the
-		/// matching state.
+		/// Activation from the start of Activate until ActivationThreadLoop has finished, and
+		/// Desactivation likewise, so Activate and Desactivate act only once from the matching
+		/// state.
 		/// </summary>
 		private ProfilState state = ProfilState.Inactive;
 		public ProfilState State
@@ -138,6 +138,7 @@ namespace DalvaRio.ProcessManager.Logic.Profils
 			TmpServiceList = services;
 			if (state == ProfilState.Inactive) 
 			{
+				state = ProfilState.Activation;
 				CreateThreads();
 				ActivationThread.Start();
 			}
@@ -167,6 +168,7 @@ namespace DalvaRio.ProcessManager.Logic.Profils
 			TmpServiceList = services;
 			if (state == ProfilState.Active) 
 			{
+				state = ProfilState.Desactivation;
 				CreateThreads();
 				DesactivationThread.Start();
 			}

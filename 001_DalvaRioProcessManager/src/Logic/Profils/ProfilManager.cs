@@ -67,6 +67,11 @@ namespace DalvaRio.ProcessManager.Logic.Profils
 		public void Clear()
 		{
 			this.Profils.Clear();
+			if(this.selectedProfil!=null)
+			{
+				this.selectedProfil.Desactivated -= new ProfilDesactivatedEventHandler(selectedProfil_Desactivated);
+				this.selectedProfil.Activated -= new ProfilActivatedEventHandler(selectedProfil_Activated);
+			}
 			this.selectedProfil = null;
 		}
 
@@ -78,9 +83,11 @@ namespace DalvaRio.ProcessManager.Logic.Profils
 		public void RemoveProfil(Profil pro)
 		{
 			// Drops the selection first so it never points at a profile that is no longer in the
-			// list.
+			// list, and stops relaying its events.
 			if(pro.Equals(this.selectedProfil))
 			{
+				this.selectedProfil.Desactivated -= new ProfilDesactivatedEventHandler(selectedProfil_Desactivated);
+				this.selectedProfil.Activated -= new ProfilActivatedEventHandler(selectedProfil_Activated);
 				this.selectedProfil = null;
 			}
 			this.Profils.Remove(pro);

@@ -155,7 +155,7 @@ namespace DalvaRio.ProcessManager.Logic.Services
                 if(useDynamicDelegate)
                     WaitForStartedDel.DynamicInvoke(new object[] { true });
                 else
-                    WaitForStartedDel.Invoke(false);
+                    WaitForStartedDel.Invoke(true);
             }
         }
 
@@ -248,7 +248,9 @@ namespace DalvaRio.ProcessManager.Logic.Services
             Controller.Refresh();
             if (Controller.Status != ServiceControllerStatus.Stopped)
             {
-                this.AssociatedProcess.Kill();
+                // A driver (PID 0) has no hosting process to kill.
+                if (this.AssociatedProcess != null)
+                    this.AssociatedProcess.Kill();
                 Thread.Sleep(100);
                 Controller.Refresh();
                 if (Controller.Status == ServiceControllerStatus.Stopped)

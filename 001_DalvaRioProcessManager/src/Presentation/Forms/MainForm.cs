@@ -152,8 +152,10 @@ namespace DalvaRio.ProcessManager.Presentation.Forms
             // Init Settings
             Settings.Init(Config);
             // The handler is attached after Settings.Init, so nothing raised during Init reaches
-            // it. The refresh rate is only changed when settings are applied later.
+            // it. The loaded intervals and colours are applied now, and again whenever settings
+            // are applied later.
             Settings.ConfigApplied += new EventHandler(Settings_ConfigApplied);
+            Settings_ConfigApplied(this, EventArgs.Empty);
 
             // All panels share the same location and size, so the process list is brought to the
             // top of the z-order as the starting view.
