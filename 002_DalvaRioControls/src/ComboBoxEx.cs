@@ -38,7 +38,7 @@ namespace DalvaRio.Controls {
             }
 
             e.DrawBackground();
-            if (e.State == DrawItemState.Focus) {
+            if ((e.State & DrawItemState.Focus) == DrawItemState.Focus) {
                 e.DrawFocusRectangle();
             }
             int left = 0;
@@ -61,7 +61,7 @@ namespace DalvaRio.Controls {
                 } else {
                     b = new SolidBrush(this.ForeColor);
                 }
-                g.DrawString(itemObj.ToString(), this.Font, b, new Point(left + 2, e.Bounds.Location.Y));
+                g.DrawString(itemObj.ToString(), this.Font, b, new Point(left + 2, top));
                 b.Dispose();
             }
         }

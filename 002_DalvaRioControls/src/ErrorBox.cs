@@ -8,7 +8,7 @@ namespace DalvaRio.Controls {
         /// <summary>
         /// This is a shared static title, read at each call of the overloads that take no title.
         /// </summary>
-        public static string DefaultTitle = "Question";
+        public static string DefaultTitle = "Error";
 
         #region Show
         public static DialogResult Show(IWin32Window owner, string msg) {

@@ -121,13 +121,17 @@ namespace DalvaRio.Controls {
         }
 
         protected override void OnBackColorChanged(EventArgs e) {
+            this.BackBrush.Dispose();
             this.BackBrush = new SolidBrush(this.BackColor);
             this.Refresh();
+            base.OnBackColorChanged(e);
         }
 
         protected override void OnForeColorChanged(EventArgs e) {
+            this.ForeBrush.Dispose();
             this.ForeBrush = new SolidBrush(this.ForeColor);
             this.Refresh();
+            base.OnForeColorChanged(e);
         }
 
 
@@ -206,7 +210,8 @@ namespace DalvaRio.Controls {
             } else {
                 cols = Floor((float)this.Width / (float)this.ts.Width);
             }
-            return cols;
+            // A control narrower than one tile still shows one column.
+            return Math.Max(cols, 1);
         }
         private int GetRowsCount() {
             int cols = this.GetColumnsCount();

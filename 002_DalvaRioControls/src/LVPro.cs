@@ -60,7 +60,7 @@ namespace DalvaRio.Controls {
         /// with start 10 gives 140.
         /// </summary>
         public int GetColumnPosLeft(int index, int start) {
-            if (index >= this.Columns.Count)
+            if (index > this.Columns.Count)
                 throw new IndexOutOfRangeException("Column does not exist");
 
             int pos = start;

@@ -51,6 +51,12 @@ namespace DalvaRio.Tests
             // Past the last image keeps the selection.
             box.ClickAt(100, 45);
             Assert.Equal(4, box.SelectedIndex);
+
+            // Narrower than one tile, it still lays the images out in one column and paints.
+            box.Size = new Size(30, 100);
+            box.DrawToBitmap(new Bitmap(30, 100), new Rectangle(0, 0, 30, 100));
+            box.ClickAt(5, 45);
+            Assert.Equal(2, box.SelectedIndex);
         }
 
         [Fact]
@@ -68,7 +74,9 @@ namespace DalvaRio.Tests
             Assert.Equal(-1, lv.GetColumnAt(130));
             Assert.Equal(-1, lv.GetColumnAt(-1));
             Assert.Equal(60, lv.GetColumnPosLeft(1, 10));
-            Assert.Throws<System.IndexOutOfRangeException>(() => lv.GetColumnPosLeft(2, 0));
+            // The column count gives the right edge of the last column.
+            Assert.Equal(140, lv.GetColumnPosLeft(2, 10));
+            Assert.Throws<System.IndexOutOfRangeException>(() => lv.GetColumnPosLeft(3, 0));
         }
 
         [Fact]
