@@ -11,22 +11,22 @@ namespace DalvaRio.Core
         /// <returns>Имя файла</returns>
         public static string GetFileName(string cmdline)
         {
-            // The first character is the separator: a quote means the name runs to the closing
-            // quote; otherwise to the next occurrence of that same first character.
+            // A leading quote means the name runs to the closing quote; otherwise it runs to the
+            // first space.
             cmdline = cmdline.Trim();
             if (cmdline.Length < 1)
             {
                 return "";
             }
-            char sep = cmdline[0];
+            char sep = cmdline[0] == '"' ? '"' : ' ';
             
             int index = 0;
             index = cmdline.IndexOf(sep, 1);
-            // A command line with no second separator, such as an unquoted path without arguments,
-            // yields an empty string.
+            // A quote that is never closed yields an empty string; an unquoted name without
+            // arguments is the whole line.
             if (index < 0)
             {
-                return "";
+                return sep == '"' ? "" : cmdline;
             }
             if (sep == '"')
             {

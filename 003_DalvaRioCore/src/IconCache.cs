@@ -159,7 +159,7 @@ namespace DalvaRio.Core
             Win32.SendMessageTimeout(new IntPtr(Win32.HWND_BROADCAST),
                 Win32.WM_SETTINGCHANGE, new IntPtr(Win32.SPI_SETNONCLIENTMETRICS), IntPtr.Zero,
                 SendMessageTimeoutFlags.SMTO_NOTIMEOUTIFNOTHUNG, timeOut, out status);
-
+            rkey.Close();
         }
 
         /// <summary>
@@ -189,9 +189,11 @@ namespace DalvaRio.Core
             }
             Bitmap bitmap = DeserializeImage(base64);
 
-            // GetHicon creates a native icon that the returned Icon does not own and Dispose does
-            // not release.
-            Icon ico = Icon.FromHandle(bitmap.GetHicon());
+            // GetHicon creates a native icon that an Icon from FromHandle does not own, so the
+            // clone is taken before DestroyIcon releases it, as in GetIcon.
+            IntPtr hicon = bitmap.GetHicon();
+            Icon ico = (Icon)Icon.FromHandle(hicon).Clone();
+            Win32.DestroyIcon(hicon);
             bitmap.Dispose();
             return ico;
         }
@@ -224,6 +226,7 @@ namespace DalvaRio.Core
             // without unused trailing space.
             stream.Capacity = (int)stream.Length;
             res = Convert.ToBase64String(stream.GetBuffer());
+            bitmap.Dispose();
             stream.Close();
             stream.Dispose();
             return res;

@@ -25,7 +25,9 @@ namespace DalvaRio.Core
                 {
                     entry = new System.DirectoryServices.DirectoryEntry("LDAP://");
                     directorySearcher = new System.DirectoryServices.DirectorySearcher("objectCategory=Domain");
-                    directorySearcher.FindAll();
+                    directorySearcher.FindAll().Dispose();
+                    directorySearcher.Dispose();
+                    entry.Dispose();
                 }
                 catch
                 {
@@ -55,7 +57,9 @@ namespace DalvaRio.Core
                     Win32.LookupPrivilegeValue(IntPtr.Zero, priv[i], out tkp.Privileges[i].Luid);
                     tkp.Privileges[i].Attributes = Win32.SE_PRIVILEGE_ENABLED;
                 }
-                return Win32.AdjustTokenPrivileges(Token, false, ref tkp, 0, IntPtr.Zero, IntPtr.Zero);
+                bool res = Win32.AdjustTokenPrivileges(Token, false, ref tkp, 0, IntPtr.Zero, IntPtr.Zero);
+                Win32.CloseHandle(Token);
+                return res;
             }
             return false;
         }
@@ -200,6 +204,9 @@ namespace DalvaRio.Core
                 }
                 domains.Add(user);
             }
+            results.Dispose();
+            directorySearcher.SearchRoot.Dispose();
+            directorySearcher.Dispose();
             {
                 WindowsPrinter[] res = new WindowsPrinter[domains.Count];
                 domains.CopyTo(res);
@@ -226,7 +233,8 @@ namespace DalvaRio.Core
             directorySearcher.PropertiesToLoad.Add("description");
             directorySearcher.PropertiesToLoad.Add("useraccountcontrol");
 
-            foreach (System.DirectoryServices.SearchResult domain in directorySearcher.FindAll())
+            System.DirectoryServices.SearchResultCollection results = directorySearcher.FindAll();
+            foreach (System.DirectoryServices.SearchResult domain in results)
             {
                 WindowsUser user = new WindowsUser();
                 // The name is taken from the first attribute present, in the order cn, name,
@@ -273,6 +281,8 @@ namespace DalvaRio.Core
                 user.Type = WindowsUserType.ActiveDirectoryUser;
                 users.Add(user);
             }
+            results.Dispose();
+            directorySearcher.Dispose();
             {
                 WindowsUser[] res = new WindowsUser[users.Count];
                 users.CopyTo(res);
@@ -348,12 +358,11 @@ namespace DalvaRio.Core
         }
 
         /// <summary>
-        /// The hash is built from ToString, which includes name, description and flags, so two
-        /// users equal by Equals may hash differently.
+        /// The hash is built from login and type, the fields Equals compares.
         /// </summary>
         public override int GetHashCode()
         {
-            return this.ToString().GetHashCode();
+            return (this.Login + " [" + this.Type.ToString() + "]").GetHashCode();
         }
 
         public override string ToString()
@@ -415,8 +424,8 @@ namespace DalvaRio.Core
                 IntPtr.Zero,
                 0,
                 out RequiredBufferSize);
-            // This block is never freed, and the SID read from it must remain valid until
-            // GetUserNameBySid returns.
+            // The SID read from this block must remain valid until GetUserNameBySid returns, so
+            // the block is freed only after that.
             pTokenUser = Marshal.AllocHGlobal((int)RequiredBufferSize);
             b = Win32.GetTokenInformation(
                 hToken,
@@ -424,12 +433,14 @@ namespace DalvaRio.Core
                 pTokenUser,
                 RequiredBufferSize,
                 out RequiredBufferSize);
+            string res = "";
             if (b)
             {
                 TokenUser = (TOKEN_USER)Marshal.PtrToStructure(pTokenUser, typeof(TOKEN_USER));
-                return GetUserNameBySid(TokenUser.User.Sid);
+                res = GetUserNameBySid(TokenUser.User.Sid);
             }
-            return "";
+            Marshal.FreeHGlobal(pTokenUser);
+            return res;
         }
 
         private struct UserNameCacheItem
@@ -483,6 +494,7 @@ namespace DalvaRio.Core
             if (UserNameCache.ContainsKey(strSid))
             {
                 UserNameCacheItem item = (UserNameCacheItem)UserNameCache[strSid];
+                Marshal.FreeHGlobal(pu);
                 name = item.Username;
                 domain = item.Domain;
                 return;
@@ -494,12 +506,8 @@ namespace DalvaRio.Core
             System.Text.StringBuilder domainBuilder = new System.Text.StringBuilder(domlenght);
             SID_NAME_USE sidnameuse = SID_NAME_USE.SidTypeUser;
             Win32.LookupAccountSid(".", pu, nameBuilder, ref size, domainBuilder, ref domlenght, out sidnameuse);
-            // Only the SID copied for ordinary processes is freed here; the well-known SID memory
-            // is kept.
-            if (pid >= 4)
-            {
-                Marshal.FreeHGlobal(pu);
-            }
+            // Both the copied and the well-known SID are freed here.
+            Marshal.FreeHGlobal(pu);
             name = nameBuilder.ToString();
             domain = domainBuilder.ToString();
             UserNameCacheItem item1 = new UserNameCacheItem();

@@ -20,7 +20,7 @@ namespace System.DirectoryServices
 	/// A directory object named by an ADsPath: "LDAP://host:port/dn", or "LDAP://dn" and "LDAP://"
 	/// for the default domain controller.
 	/// </summary>
-	public class DirectoryEntry
+	public class DirectoryEntry : ComponentModel.Component
 	{
 		internal string path;
 
@@ -34,7 +34,7 @@ namespace System.DirectoryServices
 	/// An LDAP search; without a search root it searches the default domain from the base DN the
 	/// server's root DSE names.
 	/// </summary>
-	public class DirectorySearcher
+	public class DirectorySearcher : ComponentModel.Component
 	{
 		private const string IntegerSyntax = "1.3.6.1.4.1.1466.115.121.1.27";
 

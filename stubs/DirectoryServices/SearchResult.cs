@@ -7,13 +7,18 @@ using System.Globalization;
 namespace System.DirectoryServices
 {
 	/// <summary>
-	/// The entries one search found.
+	/// The entries one search found; Dispose lets them go.
 	/// </summary>
-	public class SearchResultCollection : ReadOnlyCollectionBase
+	public class SearchResultCollection : ReadOnlyCollectionBase, IDisposable
 	{
 		internal void Add(SearchResult result)
 		{
 			InnerList.Add(result);
+		}
+
+		public void Dispose()
+		{
+			InnerList.Clear();
 		}
 	}
 

@@ -60,9 +60,10 @@ namespace DalvaRio.Tests
         public void CommandLineParser_GetFileName_QuotedAndUnquoted()
         {
             Assert.Equal("/opt/my app/run", DALDADEXCommandLineParser.GetFileName("  \"/opt/my app/run\" -x  "));
-            // Unquoted, the first character is the separator: the name runs to its next occurrence.
-            Assert.Equal("/usr", DALDADEXCommandLineParser.GetFileName("/usr/bin/sleep 30"));
-            Assert.Equal("", DALDADEXCommandLineParser.GetFileName("sleep"));
+            // Unquoted, the name runs to the first space or the end.
+            Assert.Equal("/usr/bin/sleep", DALDADEXCommandLineParser.GetFileName("/usr/bin/sleep 30"));
+            Assert.Equal("sleep", DALDADEXCommandLineParser.GetFileName("sleep"));
+            Assert.Equal("", DALDADEXCommandLineParser.GetFileName("\"/opt/my app/run -x"));
             Assert.Equal("", DALDADEXCommandLineParser.GetFileName("   "));
         }
 
@@ -78,6 +79,8 @@ namespace DalvaRio.Tests
             string path = DALDADEXDebugger.LogFile.Name;
             DALDADEXDebugger.WriteLine("hello log");
             DALDADEXDebugger.CloseLogFile();
+            // Once closed, the log takes no more lines.
+            DALDADEXDebugger.WriteLine("after close");
 
             string text = File.ReadAllText(path);
             File.Delete(path);

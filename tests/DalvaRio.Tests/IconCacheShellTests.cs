@@ -39,21 +39,31 @@ namespace DalvaRio.Tests
             Assert.NotSame(icon, cache.GetIcon("/nonexistent/other.exe"));
         }
 
+        /// <summary>
+        /// Mono's registry lets closing one handle of a key end every other handle of it, so the
+        /// test holds none while CleanShellIconCache closes its own.
+        /// </summary>
         [Fact]
         public void CleanShellIconCache_LeavesShellIconSizeAsItWas()
         {
-            RegistryKey key = Registry.CurrentUser.CreateSubKey("Control Panel\\Desktop\\WindowMetrics");
+            const string path = "Control Panel\\Desktop\\WindowMetrics";
+            RegistryKey key = Registry.CurrentUser.CreateSubKey(path);
             object before = key.GetValue("Shell Icon Size");
             key.SetValue("Shell Icon Size", "48");
+            key.Close();
             try
             {
                 IconCache.CleanShellIconCache(100);
+                key = Registry.CurrentUser.OpenSubKey(path);
                 Assert.Equal("48", key.GetValue("Shell Icon Size"));
+                key.Close();
             }
             finally
             {
+                key = Registry.CurrentUser.CreateSubKey(path);
                 if (before == null) key.DeleteValue("Shell Icon Size", false);
                 else key.SetValue("Shell Icon Size", before);
+                key.Close();
             }
         }
     }

@@ -63,9 +63,9 @@ namespace DalvaRio.Core.Debuging
             {
                 LogFile.Flush();
                 LogFile.Close();
-                // LogFile is not reset to null, so a later WriteLine after closing writes to a
-                // disposed stream.
+                // LogFile is reset to null, so a later WriteLine after closing writes nothing.
                 LogFile.Dispose();
+                LogFile = null;
             }
         }
 
