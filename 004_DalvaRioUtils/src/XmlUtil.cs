@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.IO.Compression;
+using System.Text.RegularExpressions;
 using System.Xml;
 using System.Drawing;
 
@@ -96,26 +97,29 @@ namespace DalvaRio.Utils
             //添加xml元素
             xdoc.AppendChild(xroot);
             //向文档写入
-            FileStream fs = new FileStream(path, FileMode.CreateNew, FileAccess.ReadWrite, FileShare.None);
-            XmlTextWriter xw;
-            if (compression)
+            // Leaving the using block closes the file also when writing fails.
+            using (FileStream fs = new FileStream(path, FileMode.CreateNew, FileAccess.ReadWrite, FileShare.None))
             {
-                // leaveOpen is true, so closing the writer leaves fs open, and fs is disposed
-                // separately at the end.
-                DeflateStream df = new DeflateStream(fs, CompressionMode.Compress, true);
-                xw = new XmlTextWriter(df, System.Text.Encoding.UTF8);
+                XmlTextWriter xw;
+                if (compression)
+                {
+                    // leaveOpen is true, so closing the writer leaves fs open, and fs is disposed
+                    // separately at the end.
+                    DeflateStream df = new DeflateStream(fs, CompressionMode.Compress, true);
+                    xw = new XmlTextWriter(df, System.Text.Encoding.UTF8);
+                }
+                else
+                {
+                    xw = new XmlTextWriter(fs, System.Text.Encoding.UTF8);
+                }
+                xdoc.Save(xw);
+                xdoc.RemoveAll();
+                xw.Flush();
+                // Closing the writer flushes the compressed tail before fs is disposed; disposing fs
+                // first would truncate the file.
+                xw.Close();
+                fs.Dispose();
             }
-            else
-            {
-                xw = new XmlTextWriter(fs, System.Text.Encoding.UTF8);
-            }
-            xdoc.Save(xw);
-            xdoc.RemoveAll();
-            xw.Flush();
-            // Closing the writer flushes the compressed tail before fs is disposed; disposing fs
-            // first would truncate the file.
-            xw.Close();
-            fs.Dispose();
         }
         /// <summary>
         /// 从指定路径的文件加载文档，并返回名为传入的rootName的元素。
@@ -140,21 +144,24 @@ namespace DalvaRio.Utils
         public static XmlElement Load(string path, string rootName, bool compression)
         {
             xdoc.XmlResolver = null;
-            // ReadWrite access fails on read-only files, even though loading only reads.
-            FileStream fs = new FileStream(path, FileMode.Open, FileAccess.ReadWrite, FileShare.Read);
-            if (compression)
+            // Read access is enough, so read-only files load too; leaving the using block closes
+            // the file also when the XML is malformed.
+            using (FileStream fs = new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.Read))
             {
-                DeflateStream df = new DeflateStream(fs, CompressionMode.Decompress, true);
-                xdoc.Load(df);    //从文件加载到xdoc
-                df.Close();
-                df.Dispose();
-                fs.Close();
-            }
-            else
-            {
-                xdoc.Load(fs);    //从文件加载到xdoc
-                fs.Close();
-                fs.Dispose();
+                if (compression)
+                {
+                    DeflateStream df = new DeflateStream(fs, CompressionMode.Decompress, true);
+                    xdoc.Load(df);    //从文件加载到xdoc
+                    df.Close();
+                    df.Dispose();
+                    fs.Close();
+                }
+                else
+                {
+                    xdoc.Load(fs);    //从文件加载到xdoc
+                    fs.Close();
+                    fs.Dispose();
+                }
             }
             // The first element with this name anywhere in the document is taken, not only the
             // root.
@@ -227,10 +234,10 @@ namespace DalvaRio.Utils
             // "&quot;" is restored last among the entities, so "&amp;lt;"-like text produced by
             // encoding "&lt;" decodes back to "&lt;".
             s = s.Replace("&quot;", "&");
-            s = s.Replace("\\n", "\n");
-            // Backslash pairs are handled last. "\r" was dropped when encoding and is not
+            // Backslash escapes are read in one pass from the left, so an encoded backslash before
+            // an "n" gives back a backslash and an "n". "\r" was dropped when encoding and is not
             // restored.
-            s = s.Replace("\\\\", "\\");
+            s = Regex.Replace(s, @"\\([\\n])", m => m.Groups[1].Value == "n" ? "\n" : "\\");
             return s;
         }
 

@@ -23,13 +23,17 @@ namespace DalvaRio.Tests
             Assert.Equal("2", XmlUtil.GetAttributeValue(loaded, "version", ""));
             Assert.Equal("a b", XmlUtil.GetAttributeValue((XmlElement)loaded.FirstChild, "name", ""));
             Assert.Equal("none", XmlUtil.GetAttributeValue(loaded, "missing", "none"));
+
+            // A file that another reader holds open, sharing it for reading only, loads too.
+            using (new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.Read))
+                Assert.Equal("2", XmlUtil.GetAttributeValue(XmlUtil.Load(path, "Config", compression), "version", ""));
             File.Delete(path);
         }
 
         [Fact]
         public void XmlUtil_EncodeDecode_RoundTripsSpecialCharacters()
         {
-            string text = "a<b>&c_d\\e\nf";
+            string text = "a<b>&c_d\\e\nf\\n";
             string encoded = XmlUtil.XmlEncode(text);
             Assert.DoesNotContain("<", encoded);
             Assert.Equal(text, XmlUtil.XmlDecode(encoded));
