@@ -6,8 +6,8 @@
 set -u
 cd "$(dirname "$0")"
 root=$PWD
-exe=001_DalvaRioProcessManager/bin/Debug/net48/DalvaRio.ProcessManager.exe
-if [ ! -f "$exe" ] || [ -n "$(find 00* stubs -newer "$exe" \( -name '*.cs' -o -name '*.c' -o -name '*.resx' -o -name '*.csproj' -o -name '*.h' -o -name Makefile -o -name '*.png' -o -name '*.ico' \) -not -path '*/obj*' -not -path '*/bin*' -print -quit)" ]; then
+exe=DalvaRio.ProcessManager/bin/Debug/net48/DalvaRio.ProcessManager.exe
+if [ ! -f "$exe" ] || [ -n "$(find DalvaRio.*/ stubs -newer "$exe" \( -name '*.cs' -o -name '*.c' -o -name '*.resx' -o -name '*.csproj' -o -name '*.h' -o -name Makefile -o -name '*.png' -o -name '*.ico' \) -not -path '*/obj*' -not -path '*/bin*' -print -quit)" ]; then
   dotnet build DalvaRio.slnx -nologo -v q || exit 1
 fi
 export LD_LIBRARY_PATH="$root/stubs/native/bin${LD_LIBRARY_PATH:+:$LD_LIBRARY_PATH}"
