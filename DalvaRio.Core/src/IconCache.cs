@@ -79,20 +79,20 @@ namespace DalvaRio.Core
             }            
             else if (ext == "exe")
             {
-                sbyte error;
+                sbyte extracted;
                 try
                 {
                     IntPtr[] icons = new IntPtr[1];
                     icons[0] = IntPtr.Zero;
-                    error = Win32.ExtractIconEx(fileName, 0, null, icons, 1);
+                    extracted = Win32.ExtractIconEx(fileName, 0, null, icons, 1);
                     // ExtractIconEx returns the number of icons extracted; zero or a negative
                     // value falls through to the default executable icon.
-                    if (error > 0)
+                    if (extracted > 0)
                     {
-                        Icon bitmap_icon = (Icon)Icon.FromHandle(icons[0]);
+                        Icon icon = Icon.FromHandle(icons[0]);
                         // The clone is taken before DestroyIcon releases the native handle,
                         // because the Icon from FromHandle keeps referring to that handle.
-                        Icon clonedIcon = (Icon)bitmap_icon.Clone();
+                        Icon clonedIcon = (Icon)icon.Clone();
                         Win32.DestroyIcon(icons[0].ToInt32());
                         return clonedIcon;
                     }
@@ -114,9 +114,9 @@ namespace DalvaRio.Core
                     {
                         // As with executables, the shell icon handle is cloned and then destroyed;
                         // a failure in between leaves the default icon as the result.
-                        Icon icon = (Icon)Icon.FromHandle(shinfo.hIcon);
+                        Icon icon = Icon.FromHandle(shinfo.hIcon);
                         object clonedIcon = icon.Clone();
-                        Win32.DestroyIcon( ((IntPtr)(shinfo.hIcon)).ToInt32());
+                        Win32.DestroyIcon(shinfo.hIcon.ToInt32());
                         return (Icon)clonedIcon;
                     }
                     catch (Exception)

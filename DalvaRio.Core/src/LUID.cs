@@ -6,7 +6,7 @@ namespace DalvaRio.Core {
         /// <summary>
         /// Sequential layout keeps both 32-bit fields in declared order, giving 8 bytes.
         /// </summary>
-        public uint hi;
-        public int lo;
+        public uint LowPart;
+        public int HighPart;
     }
 }

@@ -1,4 +1,5 @@
 namespace DalvaRio.Core {
+    using System;
     using System.Runtime.InteropServices;
 
     /// <summary>
@@ -7,7 +8,7 @@ namespace DalvaRio.Core {
     /// </summary>
     [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Auto)]
     public struct SHFILEINFO {
-        public nint hIcon;
+        public IntPtr hIcon;
         public int iIcon;
         public uint dwAttributes;
         [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 260)]

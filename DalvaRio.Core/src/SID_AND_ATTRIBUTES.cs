@@ -1,4 +1,5 @@
 namespace DalvaRio.Core {
+    using System;
     using System.Runtime.InteropServices;
 
     [StructLayout(LayoutKind.Sequential)]
@@ -6,7 +7,7 @@ namespace DalvaRio.Core {
         /// <summary>
         /// Pointer-sized, so the struct is 8 bytes in 32-bit processes and 16 in 64-bit ones.
         /// </summary>
-        public nint Sid;
+        public IntPtr Sid;
         public int Attributes;
     }
 }

@@ -1,4 +1,5 @@
 namespace DalvaRio.Core {
+    using System;
     using System.Runtime.InteropServices;
 
     /// <summary>
@@ -40,7 +41,7 @@ namespace DalvaRio.Core {
         /// <summary>
         /// A raw pointer, not converted like the LPWStr fields.
         /// </summary>
-        public nint LogonHours;
+        public IntPtr LogonHours;
         public int BadPwdCount;
         public int NumLogons;
         [MarshalAs(UnmanagedType.LPWStr)]

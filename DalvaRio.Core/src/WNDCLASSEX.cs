@@ -1,4 +1,5 @@
 namespace DalvaRio.Core {
+    using System;
     using System.Runtime.InteropServices;
 
     /// <summary>
@@ -9,15 +10,15 @@ namespace DalvaRio.Core {
     public struct WNDCLASSEX {
         private uint cbSize;
         private uint style;
-        private nint lpfnWndProc;
+        private IntPtr lpfnWndProc;
         private int cbClsExtra;
         private int cbWndExtra;
-        private nint hInstance;
-        private nint hIcon;
-        private nint hCursor;
-        private nint hbrBackground;
+        private IntPtr hInstance;
+        private IntPtr hIcon;
+        private IntPtr hCursor;
+        private IntPtr hbrBackground;
         private string lpszMenuName;
         private string lpszClassName;
-        private nint hIconSm;
+        private IntPtr hIconSm;
     }
 }

@@ -160,7 +160,7 @@ namespace DalvaRio.Core
         /// </summary>
         public static WindowsPrinter[] GetDomainPrinters(string dom)
         {
-            ArrayList domains = new ArrayList();
+            ArrayList printers = new ArrayList();
             System.DirectoryServices.DirectorySearcher directorySearcher = new System.DirectoryServices.DirectorySearcher();
             directorySearcher.SearchRoot = new System.DirectoryServices.DirectoryEntry(dom);
 
@@ -175,48 +175,47 @@ namespace DalvaRio.Core
             directorySearcher.PropertiesToLoad.Add("location");
             System.DirectoryServices.SearchResultCollection results = directorySearcher.FindAll();
 
-            foreach (System.DirectoryServices.SearchResult domain in results)
+            foreach (System.DirectoryServices.SearchResult result in results)
             {
-                WindowsPrinter user = new WindowsPrinter();
-                if (domain.Properties["portname"].Count > 0)
+                WindowsPrinter printer = new WindowsPrinter();
+                if (result.Properties["portname"].Count > 0)
                 {
-                    user.Port = domain.Properties["portname"][0].ToString();
+                    printer.Port = result.Properties["portname"][0].ToString();
                 }
-                if (domain.Properties["description"].Count > 0)
+                if (result.Properties["description"].Count > 0)
                 {
-                    user.Description = domain.Properties["description"][0].ToString();
+                    printer.Description = result.Properties["description"][0].ToString();
                 }
-                if (domain.Properties["uncname"].Count > 0)
+                if (result.Properties["uncname"].Count > 0)
                 {
-                    user.UNC = domain.Properties["uncname"][0].ToString();
+                    printer.UNC = result.Properties["uncname"][0].ToString();
                 }
-                if (domain.Properties["location"].Count > 0)
+                if (result.Properties["location"].Count > 0)
                 {
-                    user.Location = domain.Properties["location"][0].ToString();
+                    printer.Location = result.Properties["location"][0].ToString();
                 }
-                if (domain.Properties["shortservername"].Count > 0)
+                if (result.Properties["shortservername"].Count > 0)
                 {
-                    user.Server = domain.Properties["shortservername"][0].ToString();
+                    printer.Server = result.Properties["shortservername"][0].ToString();
                 }
-                if (domain.Properties["printername"].Count > 0)
+                if (result.Properties["printername"].Count > 0)
                 {
-                    user.Name = domain.Properties["printername"][0].ToString();
+                    printer.Name = result.Properties["printername"][0].ToString();
                 }
-                domains.Add(user);
+                printers.Add(printer);
             }
             results.Dispose();
             directorySearcher.SearchRoot.Dispose();
             directorySearcher.Dispose();
             {
-                WindowsPrinter[] res = new WindowsPrinter[domains.Count];
-                domains.CopyTo(res);
+                WindowsPrinter[] res = new WindowsPrinter[printers.Count];
+                printers.CopyTo(res);
                 return res;
             }
         }
 
         public static WindowsUser[] GetDomainUsers(string dom)
         {
-            DateTime t1 = DateTime.Now;
             ArrayList users = new ArrayList();
             // An empty filter string here searches from the default domain root; the dom argument
             // is not used.
@@ -234,49 +233,49 @@ namespace DalvaRio.Core
             directorySearcher.PropertiesToLoad.Add("useraccountcontrol");
 
             System.DirectoryServices.SearchResultCollection results = directorySearcher.FindAll();
-            foreach (System.DirectoryServices.SearchResult domain in results)
+            foreach (System.DirectoryServices.SearchResult result in results)
             {
                 WindowsUser user = new WindowsUser();
                 // The name is taken from the first attribute present, in the order cn, name,
                 // displayprintable, displayname, then given name plus surname.
-                if (domain.Properties["cn"].Count > 0)
+                if (result.Properties["cn"].Count > 0)
                 {
-                    user.Name = domain.Properties["cn"][0].ToString();
+                    user.Name = result.Properties["cn"][0].ToString();
                 }
-                else if (domain.Properties["name"].Count > 0)
+                else if (result.Properties["name"].Count > 0)
                 {
-                    user.Name = domain.Properties["name"][0].ToString();
+                    user.Name = result.Properties["name"][0].ToString();
                 }
-                else if (domain.Properties["displayprintable"].Count > 0)
+                else if (result.Properties["displayprintable"].Count > 0)
                 {
-                    user.Name = domain.Properties["displayprintable"][0].ToString();
+                    user.Name = result.Properties["displayprintable"][0].ToString();
                 }
-                else if (domain.Properties["displayname"].Count > 0)
+                else if (result.Properties["displayname"].Count > 0)
                 {
-                    user.Name = domain.Properties["displayname"][0].ToString();
+                    user.Name = result.Properties["displayname"][0].ToString();
                 }
-                else if(domain.Properties["givenname"].Count > 0 && domain.Properties["sn"].Count > 0)
+                else if(result.Properties["givenname"].Count > 0 && result.Properties["sn"].Count > 0)
                 {
-                    user.Name = domain.Properties["givenname"][0].ToString() + " " + 
-                        domain.Properties["sn"][0].ToString();
+                    user.Name = result.Properties["givenname"][0].ToString() + " " + 
+                        result.Properties["sn"][0].ToString();
                 }
 
-                if (domain.Properties["samaccountname"].Count > 0)
+                if (result.Properties["samaccountname"].Count > 0)
                 {
-                    user.Login = domain.Properties["samaccountname"][0].ToString();
+                    user.Login = result.Properties["samaccountname"][0].ToString();
                 }
-                if (domain.Properties["useraccountcontrol"].Count > 0)
+                if (result.Properties["useraccountcontrol"].Count > 0)
                 {
                     // useraccountcontrol uses the same flag bits as the NetUserEnum flags, so the
                     // same masks apply.
-                    int ac = (int)domain.Properties["useraccountcontrol"][0];
+                    int ac = (int)result.Properties["useraccountcontrol"][0];
                     user.Disabled = ((ac & Win32.USER_ACCOUNT_DISABLED) == Win32.USER_ACCOUNT_DISABLED)
                             || ((ac & Win32.USER_LOCKOUT) == Win32.USER_LOCKOUT);
                     user.NoPassword = (ac & Win32.USER_ACCOUNT_NO_PASSWD) == Win32.USER_ACCOUNT_NO_PASSWD;                    
                 }
-                if (domain.Properties["description"].Count > 0)
+                if (result.Properties["description"].Count > 0)
                 {
-                    user.Description = domain.Properties["description"][0].ToString();
+                    user.Description = result.Properties["description"][0].ToString();
                 }
                 user.Type = WindowsUserType.ActiveDirectoryUser;
                 users.Add(user);
@@ -286,7 +285,6 @@ namespace DalvaRio.Core
             {
                 WindowsUser[] res = new WindowsUser[users.Count];
                 users.CopyTo(res);
-                TimeSpan sp = new TimeSpan(DateTime.Now.Ticks - t1.Ticks);
                 return res;
             }
         }
@@ -478,9 +476,9 @@ namespace DalvaRio.Core
             {
                 // The first call returns the required SID length; the second fills a byte array of
                 // that size.
-                int st = Win32.WinStationGetProcessSid(IntPtr.Zero, pid, proStartTime, sid, ref lengh);
+                Win32.WinStationGetProcessSid(IntPtr.Zero, pid, proStartTime, sid, ref lengh);
                 sid = new byte[lengh];
-                st = Win32.WinStationGetProcessSid(IntPtr.Zero, pid, proStartTime, sid, ref lengh);
+                Win32.WinStationGetProcessSid(IntPtr.Zero, pid, proStartTime, sid, ref lengh);
 
                 // преобразование в поддерживаемый формат
                 pu = Marshal.AllocHGlobal(lengh);
@@ -510,11 +508,11 @@ namespace DalvaRio.Core
             Marshal.FreeHGlobal(pu);
             name = nameBuilder.ToString();
             domain = domainBuilder.ToString();
-            UserNameCacheItem item1 = new UserNameCacheItem();
-            item1.Username = name;
-            item1.Domain = domain;
-            item1.Sid = strSid;
-            UserNameCache.Add(strSid, item1);            
+            UserNameCacheItem newItem = new UserNameCacheItem();
+            newItem.Username = name;
+            newItem.Domain = domain;
+            newItem.Sid = strSid;
+            UserNameCache.Add(strSid, newItem);            
         }
 
         static public void GetUserNameByProcessIdWMI(int pid, out string name, out string domain)

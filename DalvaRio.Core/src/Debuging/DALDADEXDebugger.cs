@@ -43,14 +43,14 @@ namespace DalvaRio.Core.Debuging
         {
             Assembly callingAppAssembly = Assembly.GetCallingAssembly();            
             // The log file sits next to the assembly that calls InitLogFile, not this library.
-            string callingAppName = Path.GetDirectoryName(callingAppAssembly.Location) + @"\wksapplog.log";
+            string logFileName = Path.GetDirectoryName(callingAppAssembly.Location) + @"\wksapplog.log";
             if (LogFile != null)
             {
                 LogFile.Flush();
                 LogFile.Close();
                 LogFile.Dispose();
             }
-            LogFile = new FileStream(callingAppName, FileMode.OpenOrCreate, FileAccess.Write, FileShare.Read);
+            LogFile = new FileStream(logFileName, FileMode.OpenOrCreate, FileAccess.Write, FileShare.Read);
             // OpenOrCreate keeps existing content, so seeking to the end appends each session
             // after a separator line.
             LogFile.Seek(0, SeekOrigin.End);
