@@ -23,7 +23,7 @@ namespace DalvaRio.ProcessManager
             Thread th;
             // If either privilege cannot be enabled, the thread impersonates itself at
             // identification level.
-            if (!(WindowsManager.EnablePrivileges(new string[] { "SeDebugPrivilege" })
+            if (!(WindowsManager.EnablePrivileges(new string[] { Win32.SE_DEBUG_NAME })
                 && WindowsManager.EnablePrivileges(new string[] { "SeSecurityPrivilege" })))
             {
                 Win32.ImpersonateSelf(ImpersonationLevel.SecurityIdentification);
@@ -33,7 +33,6 @@ namespace DalvaRio.ProcessManager
 			Application.SetCompatibleTextRenderingDefault(false);
 
 
-            th = new Thread(new ThreadStart(ThreadLoop));
             // "-silent" anywhere on the command line skips the splash and starts in the tray.
             if(!Environment.CommandLine.Contains("-silent"))
             {

@@ -34,7 +34,7 @@ namespace DalvaRio.ProcessManager.Logic.Infos
 			machineName = ".";
 			refreshRate = RefreshRate;
 			Connect();
-			DALDADEXProcess.ProcessTerminated+=new ProcessEventHandler(DALDADEXProcess2_ProcessTerminated);
+			DALDADEXProcess.ProcessTerminated+=new ProcessEventHandler(DALDADEXProcess_ProcessTerminated);
 		}
 
 		public ProcessInfo(string machineName)
@@ -43,7 +43,7 @@ namespace DalvaRio.ProcessManager.Logic.Infos
 			this.machineName = machineName;
 			refreshRate = 1.0f;
 			Connect();
-			DALDADEXProcess.ProcessTerminated+=new ProcessEventHandler(DALDADEXProcess2_ProcessTerminated);
+			DALDADEXProcess.ProcessTerminated+=new ProcessEventHandler(DALDADEXProcess_ProcessTerminated);
 		}
 
 		public  ProcessInfo(float RefreshRate, string machineName)
@@ -53,7 +53,7 @@ namespace DalvaRio.ProcessManager.Logic.Infos
 			this.refreshRate = RefreshRate;
 			this.Connect();
 
-			DALDADEXProcess.ProcessTerminated+=new ProcessEventHandler(DALDADEXProcess2_ProcessTerminated);
+			DALDADEXProcess.ProcessTerminated+=new ProcessEventHandler(DALDADEXProcess_ProcessTerminated);
 		}
 
 		/// <summary>
@@ -115,7 +115,7 @@ namespace DalvaRio.ProcessManager.Logic.Infos
 			}
 		}
 
-		private void DALDADEXProcess2_ProcessTerminated(object sender, ProcessEventArgs e)
+		private void DALDADEXProcess_ProcessTerminated(object sender, ProcessEventArgs e)
 		{
 
 		}
@@ -153,16 +153,16 @@ namespace DalvaRio.ProcessManager.Logic.Infos
 					if (Terminated != null) 
 					{
 						ManagementBaseObject ob = (ManagementBaseObject)e.NewEvent.Properties["TargetInstance"].Value;
-						int ParentProID = (int)(UInt32)ob.Properties["ProcessId"].Value;
-						UInt32 ServiceProcessID = (UInt32)ob.Properties["ParentProcessId"].Value;
+						int ProID = (int)(UInt32)ob.Properties["ProcessId"].Value;
+						UInt32 ParentProID = (UInt32)ob.Properties["ParentProcessId"].Value;
 						// WMI gives no path for system and other users' processes.
 						string ExecutablePath = (string)ob.Properties["ExecutablePath"].Value;
 
 						DALDADEXProcess pro;
-						pro = DALDADEXProcess.GetProcessByID(ParentProID);
+						pro = DALDADEXProcess.GetProcessByID(ProID);
 
 						string Name = ob.Properties["Name"].Value.ToString();
-						ProcessEventArgs ex = new ProcessEventArgs(true,ParentProID,Name);
+						ProcessEventArgs ex = new ProcessEventArgs(true,ProID,Name);
 						ex.Process = pro;
 						this.Terminated(this, ex);
 					}
@@ -206,7 +206,7 @@ namespace DalvaRio.ProcessManager.Logic.Infos
 				watcher.Stop();
 			}
 			watcher.Dispose();
-			DALDADEXProcess.ProcessTerminated-=new ProcessEventHandler(DALDADEXProcess2_ProcessTerminated);
+			DALDADEXProcess.ProcessTerminated-=new ProcessEventHandler(DALDADEXProcess_ProcessTerminated);
 			this.OnDisposed();
 		}
 		protected void OnDisposed()

@@ -338,20 +338,20 @@ namespace DalvaRio.ProcessManager.Logic.Profils
 			XmlAttribute xatIcon = XmlUtil.CreateAttribute("icon",IconCache.SerializeImage(Image));
 			XmlAttribute xatIndex = XmlUtil.CreateAttribute("index",this.IconIndex.ToString());
 			//The Excluded List
-			XmlElement xelex3 = XmlUtil.CreateElement(XMLNAME_EXSER);
+			XmlElement xelExSer = XmlUtil.CreateElement(XMLNAME_EXSER);
 			foreach (ExcludedService exs in this.ExcludedServices) 
 			{
-				xelex3.AppendChild(exs.ToXml());
+				xelExSer.AppendChild(exs.ToXml());
 			}
-			XmlElement xelex4 = XmlUtil.CreateElement(XMLNAME_EXPRO);
+			XmlElement xelExPro = XmlUtil.CreateElement(XMLNAME_EXPRO);
 			foreach (ExcludedProcess exs in this.ExcludedProcesses) 
 			{
-				xelex4.AppendChild(exs.ToXml());
+				xelExPro.AppendChild(exs.ToXml());
 			}
 
 			/* Assemble the xmlnodes */
-			xel.AppendChild(xelex3);
-			xel.AppendChild(xelex4);
+			xel.AppendChild(xelExSer);
+			xel.AppendChild(xelExPro);
 			xel.Attributes.Append(xatName);
 			xel.Attributes.Append(xatComment);
 			xel.Attributes.Append(xatIcon);
@@ -381,20 +381,20 @@ namespace DalvaRio.ProcessManager.Logic.Profils
 			if (lstexs.Count>0) 
 			{
 				xeltmp = (XmlElement)lstexs[0];
-				lstexs = xeltmp.GetElementsByTagName("exservice");
-				foreach (XmlElement xelprofil in lstexs)
+				lstexs = xeltmp.GetElementsByTagName(ExcludedService.XMLNAME);
+				foreach (XmlElement xelex in lstexs)
 				{
-					this.ExcludedServices.Add(new ExcludedService(xelprofil));
+					this.ExcludedServices.Add(new ExcludedService(xelex));
 				}
 			}
 			lstexs = item.GetElementsByTagName(XMLNAME_EXPRO);
 			if (lstexs.Count>0) 
 			{
 				xeltmp = (XmlElement)lstexs[0];
-				lstexs = xeltmp.GetElementsByTagName("exprocess");
-				foreach (XmlElement xelprofil in lstexs)
+				lstexs = xeltmp.GetElementsByTagName(ExcludedProcess.XMLNAME);
+				foreach (XmlElement xelex in lstexs)
 				{
-					this.ExcludedProcesses.Add(new ExcludedProcess(xelprofil));
+					this.ExcludedProcesses.Add(new ExcludedProcess(xelex));
 				}
 			}
 		}

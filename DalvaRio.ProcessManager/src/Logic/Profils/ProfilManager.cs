@@ -190,7 +190,7 @@ namespace DalvaRio.ProcessManager.Logic.Profils
 			// returns in SetSelectedProfil from blocking the restore.
 			this.Clear();
 
-			XmlNodeList tmp = item.GetElementsByTagName("profil");
+			XmlNodeList tmp = item.GetElementsByTagName(Profil.XMLNAME);
 			foreach(XmlElement el in tmp)
 			{
 				this.Profils.Add(new Profil(el));

@@ -346,9 +346,9 @@ namespace DalvaRio.ProcessManager.Presentation.Controls {
 			if(pro.ServiceProcess) {
 				// Refreshed first, so the new process's PID can be matched to its services.
 				ServiceInfo.Refresh();
-				ArrayList serv=ServiceInfo.GetServicesByPID(pro.ID);
-				foreach(DALDADEXService serv1 in serv)
-					WriteService("Service start",serv1,true);
+				ArrayList services=ServiceInfo.GetServicesByPID(pro.ID);
+				foreach(DALDADEXService ser in services)
+					WriteService("Service start",ser,true);
 			}
 		}
 		public void WriteService(string e,DALDADEXService ser,bool WriteTime) {
@@ -393,9 +393,9 @@ namespace DalvaRio.ProcessManager.Presentation.Controls {
 			ScrollToRow(ind);
 			// There is no Refresh here, so the lookup uses the service list as of the last
 			// refresh.
-			ArrayList serv=ServiceInfo.GetServicesByPID(pid);
-			foreach(DALDADEXService serv1 in serv)
-				WriteService("Service stop",serv1,true);
+			ArrayList services=ServiceInfo.GetServicesByPID(pid);
+			foreach(DALDADEXService ser in services)
+				WriteService("Service stop",ser,true);
 		}
 		#endregion
 
@@ -471,7 +471,7 @@ namespace DalvaRio.ProcessManager.Presentation.Controls {
 		}
 		private void pdoc_PrintPage(object sender,System.Drawing.Printing.PrintPageEventArgs e) {
 			Graphics g=e.Graphics;
-			Brush BlackBrush=new SolidBrush(Color.DimGray);
+			Brush TitleBrush=new SolidBrush(Color.DimGray);
 			Brush AltBrush=new SolidBrush(Config.AlternateCellBackColor);
 			Rectangle Rect=e.MarginBounds;
 			// The body starts two title-font heights below the top margin.
@@ -492,7 +492,7 @@ namespace DalvaRio.ProcessManager.Presentation.Controls {
 			StringFormat NoClip=new StringFormat(StringFormatFlags.NoClip);
 			SizeF SizeCurrent=g.MeasureString(title,PrintFontB,e.MarginBounds.Width);
 			RectangleF RectTitle=new RectangleF(new PointF(e.MarginBounds.Left,e.MarginBounds.Top-5),new SizeF(e.MarginBounds.Width+20,SizeCurrent.Height));
-			g.FillRectangle(BlackBrush,RectTitle);
+			g.FillRectangle(TitleBrush,RectTitle);
 			g.DrawString(title,PrintFontB,Brushes.WhiteSmoke,new RectangleF(new PointF(e.MarginBounds.Left,e.MarginBounds.Top-5),SizeCurrent),NoClip);
 			// Three print columns separated by 16-unit gaps. With a margin width of 650: col2 =
 			// 650-250-16-50-16 = 318, X1 = Left+266 and X2 = Left+600.
@@ -515,32 +515,32 @@ namespace DalvaRio.ProcessManager.Presentation.Controls {
 					// Rows listed at activation have an empty event and no time, so their name
 					// spans col1 and col2 from X0. Rows with an event always carry a time, which
 					// is read below.
-					bool ChkEvent=row.Cells[0].Value.ToString()!="";
+					bool ChkEvent=row.Cells[COL_EVENT].Value.ToString()!="";
 					if(ChkEvent) {
-						TextToPrint=row.Cells[1].Value.ToString()+": "+row.Cells[0].Value.ToString();
+						TextToPrint=row.Cells[COL_DATETIME].Value.ToString()+": "+row.Cells[COL_EVENT].Value.ToString();
 						SizeCurrent=g.MeasureString(TextToPrint,PrintFont,col1);
 						maxh=SizeCurrent.Height;
 						g.DrawString(TextToPrint,PrintFont,Brushes.Black,new RectangleF(new PointF(e.MarginBounds.Left,x),SizeCurrent),NoClip);
 					} else {
 						SizeCurrent=new SizeF(10,0);
 					}
-					SizeF SizeCurrent1;
+					SizeF SizeName;
 					if(ChkEvent) {
-						SizeCurrent1=g.MeasureString(row.Cells[2].Value.ToString(),PrintFont,col2);
+						SizeName=g.MeasureString(row.Cells[COL_NAME].Value.ToString(),PrintFont,col2);
 					} else {
-						SizeCurrent1=g.MeasureString(row.Cells[2].Value.ToString(),PrintFont,col2+col1);
+						SizeName=g.MeasureString(row.Cells[COL_NAME].Value.ToString(),PrintFont,col2+col1);
 					}
 					// The row advances by the taller of the time/event block and the name block.
-					if(SizeCurrent1.Height>SizeCurrent.Height) {
-						maxh=SizeCurrent1.Height;
+					if(SizeName.Height>SizeCurrent.Height) {
+						maxh=SizeName.Height;
 					}
 					if(ChkEvent) {
-						rect=new RectangleF(new PointF(X1,x),SizeCurrent1);
+						rect=new RectangleF(new PointF(X1,x),SizeName);
 					} else {
-						rect=new RectangleF(new PointF(X0,x),SizeCurrent1);
+						rect=new RectangleF(new PointF(X0,x),SizeName);
 					}
-					g.DrawString(row.Cells[2].Value.ToString(),PrintFont,Brushes.Black,rect,NoClip);
-					TextToPrint="PID: "+row.Cells[3].Value.ToString();
+					g.DrawString(row.Cells[COL_NAME].Value.ToString(),PrintFont,Brushes.Black,rect,NoClip);
+					TextToPrint="PID: "+row.Cells[COL_PID].Value.ToString();
 					SizeCurrent=g.MeasureString(TextToPrint,PrintFont,col2);
 					g.DrawString(TextToPrint,PrintFont,Brushes.Black,new RectangleF(new PointF(X2,x),SizeCurrent),NoClip);
 				}
@@ -553,7 +553,7 @@ namespace DalvaRio.ProcessManager.Presentation.Controls {
 					Rectangle r=e.MarginBounds;
 					RectTitle=new RectangleF(new PointF(r.Left,x),new SizeF(e.MarginBounds.Width+20,SizeCurrent.Height));
 					g.FillRectangle(AltBrush,RectTitle);
-					g.DrawString(row.Cells[2].Value.ToString(),PrintFontH,Brushes.Black,RectTitle,NoClip);
+					g.DrawString(row.Cells[COL_NAME].Value.ToString(),PrintFontH,Brushes.Black,RectTitle,NoClip);
 				}
 				currentLine++;
 				x+=maxh;
@@ -564,7 +564,7 @@ namespace DalvaRio.ProcessManager.Presentation.Controls {
 			g.DrawString(PageToPrint,PrintFont,Brushes.Black,new PointF(e.MarginBounds.Width/2-SizeCurrent.Width/2+e.MarginBounds.Left,PosY));
 			PrintPage++;
 			e.HasMorePages=currentLine<grid.Rows.Count;
-			BlackBrush.Dispose();
+			TitleBrush.Dispose();
 			AltBrush.Dispose();
 			NoClip.Dispose();
 		}
@@ -582,11 +582,11 @@ namespace DalvaRio.ProcessManager.Presentation.Controls {
 							state=(LineState)LinesState[row.Index];
 							if(state==LineState.Normal) {
 								// Convert.ToString is used because snapshot rows have no time value.
-								string line=Convert.ToString(row.Cells[1].Value)+"\t"+row.Cells[0].Value.ToString()+"\t"+row.Cells[2].Value.ToString()+"\tPID: "+row.Cells[3].Value.ToString();
+								string line=Convert.ToString(row.Cells[COL_DATETIME].Value)+"\t"+row.Cells[COL_EVENT].Value.ToString()+"\t"+row.Cells[COL_NAME].Value.ToString()+"\tPID: "+row.Cells[COL_PID].Value.ToString();
 								sw.WriteLine(line);
 							} else {
 								// Header rows are followed by a rule line in the file.
-								sw.WriteLine(row.Cells[2].Value.ToString());
+								sw.WriteLine(row.Cells[COL_NAME].Value.ToString());
 								sw.WriteLine(LINE);
 							}
 						}
@@ -612,7 +612,7 @@ namespace DalvaRio.ProcessManager.Presentation.Controls {
 			if(grid.CurrentCell!=null && grid.CurrentCell.RowIndex==index) {
 				grid.CurrentCell=null;
 			}
-			grid.CurrentCell=grid.Rows[index].Cells[0];
+			grid.CurrentCell=grid.Rows[index].Cells[COL_EVENT];
 		}
 		#endregion
 	}

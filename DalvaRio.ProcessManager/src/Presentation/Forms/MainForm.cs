@@ -29,7 +29,7 @@ namespace DalvaRio.ProcessManager.Presentation.Forms
         public const float VERSION = 2.00f;
 
         // Important Objects
-        private KnownProcessList KnowProcesses;
+        private KnownProcessList KnownProcesses;
         private ServiceInfo ServiceInfo;
         private SystemInfo SystemInfo;
         private ConfigIO ConfigIO;
@@ -109,13 +109,13 @@ namespace DalvaRio.ProcessManager.Presentation.Forms
             // Refresh all Processes
             DALDADEXProcess.RefreshProcesses();
 
-            KnowProcesses = Config.KnownProcesses;
+            KnownProcesses = Config.KnownProcesses;
 
             // Init ProcessInfo
             ProcessInfo.Start();
 
             // Init ProcessList
-            ProcessList.Init(ProcessInfo, KnowProcesses, ServiceInfo);
+            ProcessList.Init(ProcessInfo, KnownProcesses, ServiceInfo);
             // A missing column order is created and added to Config, so Config holds the same
             // object the grid uses from now on.
             GridColumnOrder colOrder = Config.GetGridColumnOrder("Processes");
