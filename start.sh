@@ -1,6 +1,6 @@
 #!/usr/bin/env bash
 # The README's start command: builds the program when it is missing or older than its sources,
-# then runs 001 under Mono with the Windows stand-ins of stubs/ (native libraries on
+# then runs the program under Mono with the Windows stand-ins of stubs/ (native libraries on
 # LD_LIBRARY_PATH, commands on PATH), under Xvfb when there is no display. Arguments pass
 # through to the program: ./start.sh -silent starts it in the tray.
 set -u

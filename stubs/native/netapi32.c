@@ -9,7 +9,7 @@
 
 typedef uint16_t WCHAR;
 
-/* Laid out as Windows (and 003's USER_INFO_2) lays it out. */
+/* Laid out as Windows (and DalvaRio.Core's USER_INFO_2) lays it out. */
 typedef struct {
     WCHAR *name, *password;
     DWORD password_age, priv;

@@ -7,7 +7,7 @@ using Xunit;
 namespace DalvaRio.Tests
 {
     /// <summary>
-    /// Icon jobs of 003 through the shell32 and user32 stand-ins.
+    /// Icon jobs of DalvaRio.Core through the shell32 and user32 stand-ins.
     /// </summary>
     public class IconCacheShellTests
     {

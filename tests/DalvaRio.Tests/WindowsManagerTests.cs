@@ -10,7 +10,7 @@ using Xunit;
 namespace DalvaRio.Tests
 {
     /// <summary>
-    /// The user and privilege jobs of 003, through the advapi32, kernel32, netapi32 and winsta
+    /// The user and privilege jobs of DalvaRio.Core, through the advapi32, kernel32, netapi32 and winsta
     /// stand-ins (stubs/native/bin on LD_LIBRARY_PATH).
     /// </summary>
     public class WindowsManagerTests
